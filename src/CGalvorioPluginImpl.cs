@@ -1,9 +1,7 @@
 using System;
-using Cyleno.Backup.PublicStoragePlugin.Properties;
 using Cyleno.Backup.PublicStoragePlugin.Galvorio;
 using System.Web.UI.WebControls;
 using Cyleno.Backup.PublicStoragePlugin.Galvorio.Logger;
-using Cyleno.Backup.PublicStoragePlugin.Galvorio.Login;
 using Cyleno.Backup.PublicStoragePlugin.Interaction;
 
 namespace Cyleno.Backup.PublicStoragePlugin.Galvorio

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using Cyleno.Backup.PublicStoragePlugin.Client.Cases.GalvorioUT.util;
-using Cyleno.Backup.PublicStoragePlugin.Galvorio.Client;
 using Cyleno.Backup.PublicStoragePlugin.Galvorio.Factory;
 using Cyleno.Backup.PublicStoragePlugin.Galvorio.Internal;
 using Cyleno.Backup.PublicStoragePlugin.Galvorio.Model;

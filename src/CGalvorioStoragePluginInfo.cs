@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using Cyleno.Backup.PublicStoragePlugin.Properties;
 using Cyleno.Backup.PublicStoragePlugin.Interaction;
 
 namespace Cyleno.Backup.PublicStoragePlugin.Galvorio

@@ -91,10 +91,10 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                         {
                             HwLunSnapshot snapshot = new HwLunSnapshot(
                                 jsObj["data"][i]["NAME"].ToString(),
-                                Common.lun_snap_Pre + jsObj["data"][i]["ID"].ToString(),
+                                HwConstants.LUN_SNAP_PREFIX + jsObj["data"][i]["ID"].ToString(),
                                 jsObj["data"][i]["DESCRIPTION"].ToString(),
                                 converTimeToUTC(jsObj["data"][i]["TIMESTAMP"].ToString(), deviceTimeZone, null),
-                                Common.lun_Pre + volumeId,
+                                HwConstants.LUN_PREFIX + volumeId,
                                 jsObj["data"][i]["HEALTHSTATUS"].ToString(), jsObj["data"][i]["RUNNINGSTATUS"].ToString()
                                 );
                             snapshot.SCSIUniqueId = jsObj["data"][i]["WWN"].ToString();
@@ -149,7 +149,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             List<HwNfsSnapshot> snapshotsList = new List<HwNfsSnapshot>();
             // Accepts the id with or without the nfs prefix. Replace removes the prefix wherever
             // it appears in the string, not only at the start.
-            volumeId = volumeId.Replace(Common.nfs_Pre, "");
+            volumeId = volumeId.Replace(HwConstants.NFS_PREFIX, "");
             int range = 0;
             do
             {
@@ -181,7 +181,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                             // DeleteVolumeSnapshot relies on this to route any id lacking the LUN
                             // snapshot prefix to the file-system delete.
                             HwNfsSnapshot snapshot = new HwNfsSnapshot(jsObj["data"][i]["NAME"].ToString(), jsObj["data"][i]["ID"].ToString(),
-                                "", converTimeToUTC(jsObj["data"][i]["TIMESTAMP"].ToString(), deviceTimeZone, null), Common.nfs_Pre + volumeId,
+                                "", converTimeToUTC(jsObj["data"][i]["TIMESTAMP"].ToString(), deviceTimeZone, null), HwConstants.NFS_PREFIX + volumeId,
                                 jsObj["data"][i]["HEALTHSTATUS"].ToString());
                             snapshotsList.Add(snapshot);
                         }
@@ -230,7 +230,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             HwLunSnapshot snapshot = null;
 
             // Both prefixed and bare ids are accepted.
-            snapshotId = snapshotId.Replace(Common.lun_snap_Pre, "");
+            snapshotId = snapshotId.Replace(HwConstants.LUN_SNAP_PREFIX, "");
             var url = String.Format("https://{0}:{1}/deviceManager/rest/{2}/snapshot/{3}", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], snapshotId);
             string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
             //if not default value or 0, that means storage is virtualized
@@ -248,13 +248,13 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 HwTimeZone deviceTimeZone = getTimeZone(_client, _hostName, _port);
                 snapshot = new HwLunSnapshot(
                     jsObj["data"]["NAME"].ToString(),
-                    Common.lun_snap_Pre + jsObj["data"]["ID"].ToString(),
+                    HwConstants.LUN_SNAP_PREFIX + jsObj["data"]["ID"].ToString(),
                     converTimeToUTC(jsObj["data"]["TIMESTAMP"].ToString(), deviceTimeZone, null),
                     jsObj["data"]["HEALTHSTATUS"].ToString(), jsObj["data"]["RUNNINGSTATUS"].ToString()
                     );
                 snapshot.Description = jsObj["data"]["DESCRIPTION"].ToString();
                 snapshot.LunId = jsObj["data"]["PARENTID"].ToString();
-                snapshot.VolumeId = Common.lun_Pre + jsObj["data"]["PARENTID"].ToString();
+                snapshot.VolumeId = HwConstants.LUN_PREFIX + jsObj["data"]["PARENTID"].ToString();
                 snapshot.SCSIUniqueId = jsObj["data"]["WWN"].ToString();
                 snapshot.EXPOSEDTOINITIATOR = jsObj["data"]["EXPOSEDTOINITIATOR"].ToString().Equals("true", StringComparison.CurrentCultureIgnoreCase) ? true : false;
                 snapshot.SnapshotId = jsObj["data"]["ID"].ToString();
@@ -300,7 +300,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             StringBuilder datasb = new StringBuilder();
             datasb.Append("{\"PARENTID\":\"");
             //because input may be lun_5, but only 5 is needed,so replace.
-            datasb.Append(volId.StartsWith(Common.lun_Pre) ? volId.Substring(4) : volId);
+            datasb.Append(volId.StartsWith(HwConstants.LUN_PREFIX) ? volId.Substring(4) : volId);
             datasb.Append("\",\"NAME\":\"");
             // Name and description are concatenated straight into the JSON text without escaping.
             // A quote or backslash in either value produces malformed JSON.
@@ -365,7 +365,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             datasb.Append(snapshotName);
             datasb.Append("\",\"PARENTID\":\"");
             //because input may be nfs_5, but only 5 is needed,so replace.
-            datasb.Append(volId.StartsWith(Common.nfs_Pre) ? volId.Substring(4) : volId);
+            datasb.Append(volId.StartsWith(HwConstants.NFS_PREFIX) ? volId.Substring(4) : volId);
             // PARENTTYPE 40 is sent as a number, not a string. The other fields are quoted.
             datasb.Append("\",\"PARENTTYPE\": 40}");
             var url = String.Format("https://{0}:{1}/deviceManager/rest/{2}/FSSNAPSHOT", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"]);
@@ -383,7 +383,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             {
                 _logger.Message(Interaction.EStoragePluginLogLevels.Info, "Galvorio_log: The nfs snapshot " + snapshotName + " is created.");
                 snapshot = new HwNfsSnapshot(jsObj["data"]["NAME"].ToString(), jsObj["data"]["ID"].ToString(),
-                    "", jsObj["data"]["TIMESTAMP"].ToString(), volId.StartsWith(Common.nfs_Pre) ? volId : Common.nfs_Pre + volId, jsObj["data"]["HEALTHSTATUS"].ToString());
+                    "", jsObj["data"]["TIMESTAMP"].ToString(), volId.StartsWith(HwConstants.NFS_PREFIX) ? volId : HwConstants.NFS_PREFIX + volId, jsObj["data"]["HEALTHSTATUS"].ToString());
                 snapshot.FsName = jsObj["data"]["PARENTNAME"].ToString();
             }
             else
@@ -401,13 +401,13 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             string volumeId, string snapshotName, string description)
         {
             _logger.Message(Interaction.EStoragePluginLogLevels.Info, "Galvorio_log: current volume id is : " + volumeId);
-            if (volumeId.StartsWith(Common.lun_Pre))
+            if (volumeId.StartsWith(HwConstants.LUN_PREFIX))
             {
-                return CreateLunSnapshot(_client, _hostName, _port, volumeId.Replace(Common.lun_Pre, ""), snapshotName, description, true);
+                return CreateLunSnapshot(_client, _hostName, _port, volumeId.Replace(HwConstants.LUN_PREFIX, ""), snapshotName, description, true);
             }
             else
             {
-                return CreateNfsSnapshot(_client, _hostName, _port, volumeId.Replace(Common.nfs_Pre, ""), snapshotName);
+                return CreateNfsSnapshot(_client, _hostName, _port, volumeId.Replace(HwConstants.NFS_PREFIX, ""), snapshotName);
             }
         }
 
@@ -417,7 +417,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
         /// </summary>
         public void DeleteVolumeSnapshot(CGalvorioRESTClient _client, string _hostName, int _port, string volumeId, string snapshotId)
         {
-            if (snapshotId.StartsWith(Common.lun_snap_Pre))
+            if (snapshotId.StartsWith(HwConstants.LUN_SNAP_PREFIX))
             {
                 DeleteLunSnapshot(_client, _hostName, _port, snapshotId);
             }
@@ -433,7 +433,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
         /// </summary>
         public void DeleteLunSnapshot(CGalvorioRESTClient _client, string _hostName, int _port, string snapshotId)
         {
-            snapshotId = snapshotId.Replace(Common.lun_snap_Pre, "");
+            snapshotId = snapshotId.Replace(HwConstants.LUN_SNAP_PREFIX, "");
 
             //check running status, if in activate status,deactivate it first
             HwLunSnapshot snapshot = GetLunSnapshotBySnapId(_client, _hostName, _port, snapshotId);
@@ -518,7 +518,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             StringBuilder datasb = new StringBuilder();
             datasb.Append("{\"ID\":\"");
             // Like the create methods, the name is inserted into the JSON text unescaped.
-            datasb.Append(snapshotId.Replace(Common.lun_snap_Pre, ""));
+            datasb.Append(snapshotId.Replace(HwConstants.LUN_SNAP_PREFIX, ""));
             datasb.Append("\", \"NAME\":\"");
             datasb.Append(snapCopyName);
             datasb.Append("\"}");
@@ -537,7 +537,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             if (errorCode == 0&&jsObj["data"]!=null)
             {
                 clone = new HwLunClone();
-                clone.Id = Common.lun_snap_Pre + jsObj["data"]["ID"].ToString();
+                clone.Id = HwConstants.LUN_SNAP_PREFIX + jsObj["data"]["ID"].ToString();
                 clone.LunId = jsObj["data"]["PARENTID"].ToString();
                 clone.Name = jsObj["data"]["NAME"].ToString();
                 clone.SCSIUniqueId = jsObj["data"]["WWN"].ToString();
@@ -593,7 +593,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
         {
             Boolean result = false;
 
-            snapshotId = snapshotId.Replace(Common.lun_snap_Pre, "");
+            snapshotId = snapshotId.Replace(HwConstants.LUN_SNAP_PREFIX, "");
 
             // SNAPSHOTLIST is sent as an unquoted numeric array, so the id must be numeric after
             // the prefix is stripped.
@@ -636,7 +636,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
         {
             Boolean result = false;
 
-            snapshotId = snapshotId.Replace(Common.lun_snap_Pre, "");
+            snapshotId = snapshotId.Replace(HwConstants.LUN_SNAP_PREFIX, "");
 
             var data = "{\"ID\": \"" + snapshotId + "\"}";
             var url = String.Format("https://{0}:{1}/deviceManager/rest/{2}/snapshot/stop", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"]);
@@ -677,12 +677,12 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
         {
             Boolean result = true;
             List<String> snapNameList = new List<string>();
-            if (volumeId.StartsWith(Common.lun_Pre))
+            if (volumeId.StartsWith(HwConstants.LUN_PREFIX))
             {
                 var luns = GetLunSnapshotsList(_client, _hostName, _port,null);
                 snapNameList = luns.Select(s => s.Name).ToList<String>();
             }
-            if (volumeId.StartsWith(Common.nfs_Pre))
+            if (volumeId.StartsWith(HwConstants.NFS_PREFIX))
             {
                 // Substring(4) strips the nfs prefix before passing the id on, and the callee
                 // strips it again if it is still present.
