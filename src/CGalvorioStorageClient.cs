@@ -426,7 +426,10 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio
             List<IStorageLUN> luns = null;
             try
             {
-                luns = SingletonContainer.Instance().getSingleton<FibreChannelService>(_logger).GetLunByFcPortAndHostId(this._client, _hostName, _port, fcHost.Name).ConvertAll(input => (IStorageLUN)input);
+                // The array's host id of the FC host is found from its adapters' WWPNs.
+                var hwHost = SingletonContainer.Instance().getSingleton<HostService>(_logger).getHostIdByFcWWPN(this._client, _hostName, _port,
+                    new HwFcHost(fcHost).Adapters);
+                luns = SingletonContainer.Instance().getSingleton<FibreChannelService>(_logger).GetLunByFcPortAndHostId(this._client, _hostName, _port, hwHost?.Item1).ConvertAll(input => (IStorageLUN)input);
             }
             catch (Exception e)
             {
@@ -1165,7 +1168,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio
             try
             {
             var hwHost = SingletonContainer.Instance().getSingleton<HostService>(_logger).getHostIdByFcWWPN(this._client, _hostName, _port,
-                fcHost.Adapters);
+                new HwFcHost(fcHost).Adapters);
             if (hwHost == null)
             {
                _logger.Message(EStoragePluginLogLevels.Normal, "Galvorio_log: No FC initiator can be found or the FC initiator are all down.");
@@ -1322,9 +1325,9 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio
                     _hostName, _port, lunCloneId);
 
                 lunClone = new HwLunClone();
-                // The clone id gets the "lun_snap_" prefix, so that GetSnapshot sends it to the
-                // LUN service.
-                lunClone.Id = "lun_snap_" + hwlunSnapshot.Id;
+                // GetLunSnapshotBySnapId answers the id with its "lun_snap_" prefix already, so
+                // that GetSnapshot sends it to the LUN service.
+                lunClone.Id = hwlunSnapshot.Id;
                 lunClone.LunId = hwlunSnapshot.LunId;
                 lunClone.Name = hwlunSnapshot.Name;
                 lunClone.SCSIUniqueId = hwlunSnapshot.SCSIUniqueId;
@@ -1437,7 +1440,11 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio
                     // CreateRestoreNFSShareClone.
                     if (nfsfs.Name.StartsWith("Cyleno_Bak_Restore"))
                     {
-                        DeleteRestoreNFSShareClone(nfsfs.ID);
+                        // DeleteRestoreNFSShareClone takes the id of the clone's share, not of the
+                        // clone file system.
+                        HwNFSExport nfsExport = SingletonContainer.Instance().getSingleton<NfsShareServie>(_logger).GetNfsExport(_client, _hostName, _port);
+                        DeleteRestoreNFSShareClone(SingletonContainer.Instance().getSingleton<NfsShareServie>(_logger).GetNfsShareListByFs(
+                            _client, _hostName, _port, nfsfs.ID, nfsExport).First().Id);
                     }
                 }
             }

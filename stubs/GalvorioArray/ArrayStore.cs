@@ -25,7 +25,7 @@ public sealed class ArrayStore
 
     readonly object _lock = new object();
     readonly Dictionary<string, (string Cookie, string User, string VstoreId)> _sessions = new();
-    string _seedPath;
+    readonly string _seedPath;
     JObject _seed;
     Dictionary<string, List<JObject>> _objects;
     List<(string Hg, string Host)> _hostGroupHosts;
@@ -37,12 +37,12 @@ public sealed class ArrayStore
 
     public ArrayStore(string seedPath)
     {
+        _seedPath = seedPath;
         Load(seedPath);
     }
 
     void Load(string seedPath)
     {
-        _seedPath = seedPath;
         _seed = JObject.Parse(File.ReadAllText(seedPath));
         _objects = new Dictionary<string, List<JObject>>();
         foreach (var type in ((JObject)_seed["objects"]).Properties())
