@@ -449,6 +449,7 @@ public sealed class ArrayStore
         foreach (var client in Objects("nfs_share_auth_client").Where(c => parentShares.Contains((string)c["PARENTID"])).ToList())
         {
             var copy = (JObject)client.DeepClone();
+            copy.Remove("ID");
             copy["PARENTID"] = share["ID"];
             Add("nfs_share_auth_client", copy, q);
         }
@@ -544,11 +545,12 @@ public sealed class ArrayStore
         return o;
     }
 
-    // New objects get a numeric id, the session's vStore, and the defaults given in pairs; snapshots
-    // also get a WWN and a time stamp in the array's local time.
+    // New objects get a numeric id unless they bring their own (an initiator's is its IQN), the
+    // session's vStore and the defaults given in pairs; snapshots also get a WWN and a time stamp
+    // in the array's local time.
     JObject Add(string type, JObject o, Dictionary<string, string> q, params string[] defaults)
     {
-        o["ID"] = (_nextId++).ToString();
+        o["ID"] ??= (_nextId++).ToString();
         for (int i = 0; i < defaults.Length; i += 2)
         {
             o[defaults[i]] ??= defaults[i + 1];
