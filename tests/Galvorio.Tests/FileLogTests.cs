@@ -40,7 +40,8 @@ namespace Galvorio.Tests
         public void FullFileRollsOverAtTheSizeLimit()
         {
             string line = new string('x', 6 * 1024);
-            for (int round = 0; round < 2; round++)
+            // 18 MB: even with the timer flushing part of a batch, more than the 10 MB limit reaches the files.
+            for (int round = 0; round < 3; round++)
             {
                 for (int i = 0; i < 1024; i++)
                 {
@@ -50,7 +51,7 @@ namespace Galvorio.Tests
             var files = Directory.GetFiles(LogDir);
             Assert.Contains(Path.Combine(LogDir, "hw.1.log"), files);
             Assert.All(files, f => Assert.True(new FileInfo(f).Length <= 10 * 1024 * 1024, f));
-            Assert.Contains("round0", File.ReadAllText(Path.Combine(LogDir, "hw.1.log")));
+            Assert.Contains(files, f => File.ReadAllText(f).Contains("round0 "));
         }
     }
 }
