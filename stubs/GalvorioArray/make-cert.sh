@@ -6,7 +6,7 @@ dir="$(cd "$(dirname "$0")" && pwd)/cert"
 mkdir -p "$dir"
 cd "$dir"
 if [ ! -f localhost.pfx ]; then
-  openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=Galvorio stand-in CA" \
+  openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=Galvorio stand-in CA $(openssl rand -hex 4)" \
     -keyout ca.key -out ca.crt -addext "basicConstraints=critical,CA:TRUE" -addext "keyUsage=critical,keyCertSign,cRLSign" 2>/dev/null
   openssl req -newkey rsa:2048 -nodes -subj "/CN=localhost" -keyout localhost.key -out localhost.csr 2>/dev/null
   printf 'subjectAltName=DNS:localhost\nextendedKeyUsage=serverAuth\nbasicConstraints=CA:FALSE\n' > localhost.ext
