@@ -1420,10 +1420,10 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio
             if (hwLunSnapshots.Count > 0) {
                 foreach (HwLunSnapshot hwLunSnapshot in hwLunSnapshots)
                 {
-                    // The host passed here is a placeholder with empty fields.
-                    // UnexportBackupLUNSnapshot reads iscsiHost.IQN in its first log line, so the
-                    // host must not be null.
-                    UnexportBackupLUNSnapshot(hwLunSnapshot.Id, new HwISCSIHost("",""));
+                    // The host it was exported to is not known here, so the snapshot is taken out
+                    // of its LUN group without one.
+                    SingletonContainer.Instance().getSingleton<LunGroupService>(_logger).UnMapIScsiSnapshot(this._client, _hostName, _port,
+                        hwLunSnapshot.Id, hwLunSnapshot.LunId);
                     DeleteBackupLUNSnapshot(hwLunSnapshot.Id);
                 }
             }

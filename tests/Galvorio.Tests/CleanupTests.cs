@@ -20,7 +20,8 @@ namespace Galvorio.Tests
                 var host = new IscsiHost { IQN = "iqn.2026-01.com.example:proxy03" };
                 var lunSnapshot = client.CreateBackupLUNSnapshot(client.GetLUN("11"), "job");
                 client.ExportBackupLUNSnapshot(lunSnapshot.Id, host);
-                client.UnexportBackupLUNSnapshot(lunSnapshot.Id, host);
+                var fcSnapshot = client.CreateBackupLUNSnapshot(client.GetLUN("12"), "job");
+                client.ExportBackupLUNSnapshot(fcSnapshot.Id, new FcHost(), new int[0]);
                 client.CreateBackupNFSShareSnapshot(client.GetNFSShare("31"), "job");
                 var clone = client.CreateRestoreNFSShareClone("401", "31");
                 client.CreateVolumeSnapshot("lun_12", "keep_me", "");
