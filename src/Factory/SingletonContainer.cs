@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Concurrent;
 using Cyleno.Backup.PublicStoragePlugin.Galvorio.Internal;
 using Cyleno.Backup.PublicStoragePlugin.Interaction;
 using Cyleno.Backup.PublicStoragePlugin.Galvorio;
@@ -18,7 +19,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Factory
         /// </summary>
         private static volatile SingletonContainer _instance = null;
 
-        private static readonly Dictionary<String,object> SingletonMap = new Dictionary<string, object>();
+        private static readonly ConcurrentDictionary<String,object> SingletonMap = new ConcurrentDictionary<string, object>();
 
         #region static members
 
@@ -67,7 +68,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Factory
                         // T needs a constructor that takes the logger. The new() constraint alone
                         // does not ensure this, so a missing one fails only at run time.
                         T singleton = (T)Activator.CreateInstance(typeof(T), new object[]{ logger });
-                        SingletonMap.Add(typeof(T).FullName, singleton);
+                        SingletonMap[typeof(T).FullName] = singleton;
                         return singleton;
                     }
                     else

@@ -14,9 +14,9 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Logger
         public void Message(string text, params object[] args)
         {
             var svrt = BuildPreamble(LoggerSeverity.Message);
-            // Text is passed as an argument, not as the format string, so its braces are printed
-            // as is.
-            Console.WriteLine("{0} {1}{2}", getCurMethodName(), svrt, text);
+            // Text is formatted only when arguments are given, so the braces of a plain text are
+            // printed as is.
+            Console.WriteLine("{0} {1}{2}", getCurMethodName(), svrt, args.Length > 0 ? string.Format(text, args) : text);
         }
 
         public void Message(EStoragePluginLogLevels logLevels, string text, params object[] args)

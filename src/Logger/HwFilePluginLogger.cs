@@ -39,8 +39,9 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Logger
         public void Message(string text, params object[] args)
         {
             var svrt = BuildPreamble(LoggerSeverity.Message);
-            // Text is not run through string.Format, so braces in it are written literally.
-            var msg = string.Format("{0} {1}{2}", getCurMethodName(),svrt, text);
+            // Text is formatted only when arguments are given, so the braces of a plain text are
+            // written literally.
+            var msg = string.Format("{0} {1}{2}", getCurMethodName(),svrt, args.Length > 0 ? string.Format(text, args) : text);
             LogServiceHelper.Intance.Write("hw", msg, "");
         }
 

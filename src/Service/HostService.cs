@@ -377,10 +377,9 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             string mes = _client.SendRequest(sRequest, (string)null, "GET");
             JObject jo = JsonConvert.DeserializeObject<JObject>(mes);
             int errorCode = Convert.ToInt32(((object)jo["error"]["code"]).ToString());
-            if (errorCode == 0 && jo["data"] != null)
+            if (errorCode == 0 && jo["data"] != null && jo["data"].HasValues)
             {
-                // The first match is taken. If "data" is present but empty, indexing [0] throws
-                // instead of returning "".
+                // The first match is taken.
                 hostId = ((object)jo["data"][0]["ID"]).ToString();
             }
             else

@@ -281,7 +281,8 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                         Eth = GetEthPortConsiderDiffRestfu(_client, _hostName, _port, deserializedObject, i);
                     }
 
-                    if (Eth != null)
+                    // The members of one bond resolve to the same bond port, which is listed once.
+                    if (Eth != null && !lHwEthPorts.Exists(p => p.ID == Eth.ID && p.IPV4ADDR == Eth.IPV4ADDR))
                         lHwEthPorts.Add(Eth);
                 }
             }

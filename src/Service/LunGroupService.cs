@@ -572,7 +572,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 HwISCSIHost myHost = new HwISCSIHost(iscsiHost);
                 // Resolving the host id creates the host on the array when its IQN is unknown.
                 string iscsiHostid = getIscsiHostIdByIqn(_client, _hostName, _port, myHost);
-                HwLunGroup lungroup = GetCylenoHostGroupLunGroupMappingViewByHostID(_client, _hostName, _port, iscsiHostid).Item2;
+                HwLunGroup lungroup = GetCylenoHostGroupLunGroupMappingViewByHostID(_client, _hostName, _port, iscsiHostid)?.Item2;
 
                 if (null != lungroup)
                 {
@@ -617,6 +617,11 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             HwISCSIHost myHost = new HwISCSIHost(iscsiHost);
             string iscsiHostid = getIscsiHostIdByIqn(_client, _hostName, _port, myHost);
             var CylenoHostGroupLunGroupMappingView = GetCylenoHostGroupLunGroupMappingViewByHostID(_client, _hostName, _port, iscsiHostid);
+            // Nothing to take down when the host has no Cyleno host group with a LUN group.
+            if (CylenoHostGroupLunGroupMappingView?.Item2 == null)
+            {
+                return;
+            }
             List<HwLun> lunList = SingletonContainer.Instance().getSingleton<LunService>(_logger).associateQueryLun(_client, _hostName, _port, "256", CylenoHostGroupLunGroupMappingView.Item2.ID);
             List<HwLunSnapshot> lunCopyList = SingletonContainer.Instance().getSingleton<SnapshotService>(_logger).associateQueryLunSnapshot(_client, _hostName, _port, "256", CylenoHostGroupLunGroupMappingView.Item2.ID, null);
 
@@ -713,7 +718,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 HwFcHost myHost = new HwFcHost(fcHost);
                 // This throws when no host matches the WWPNs, and it sets myHost.ID.
                 string fcHostid = getHostTupleByFcWWPN(_client, _hostName, _port, myHost).Item1;
-                HwLunGroup lungroup = GetCylenoHostGroupLunGroupMappingViewByHostID(_client, _hostName, _port, fcHostid).Item2;
+                HwLunGroup lungroup = GetCylenoHostGroupLunGroupMappingViewByHostID(_client, _hostName, _port, fcHostid)?.Item2;
 
                 if (null != lungroup)
                 {
@@ -758,6 +763,11 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             Tuple<string, IFibreChannelAdapter> hostTuple = getHostTupleByFcWWPN(_client, _hostName, _port, myHost);
             string fcHostid = hostTuple.Item1;
             var CylenoHostGroupLunGroupMappingView = GetCylenoHostGroupLunGroupMappingViewByHostID(_client, _hostName, _port, fcHostid);
+            // Nothing to take down when the host has no Cyleno host group with a LUN group.
+            if (CylenoHostGroupLunGroupMappingView?.Item2 == null)
+            {
+                return;
+            }
             List<HwLun> lunList = SingletonContainer.Instance().getSingleton<LunService>(_logger).associateQueryLun(_client, _hostName, _port, "256", CylenoHostGroupLunGroupMappingView.Item2.ID);
             List<HwLunSnapshot> lunCopyList = SingletonContainer.Instance().getSingleton<SnapshotService>(_logger).associateQueryLunSnapshot(_client, _hostName, _port, "256", CylenoHostGroupLunGroupMappingView.Item2.ID, null);
 
@@ -1060,7 +1070,8 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                         List<HwLunGroup> cylenoLunGroups = SingletonContainer.Instance().getSingleton<LunGroupService>(_logger).assoiateQueryLungroup(_client, _hostName, _port, "245", mpView.ID);
                         if (0 != cylenoLunGroups.Count)
                         {
-                            lunGroupTuple = new Tuple<HwHostGroup, HwLunGroup, HwMappingView>(hosts[0], cylenoLunGroups[0], mps[0]);
+                            lunGroupTuple = new Tuple<HwHostGroup, HwLunGroup, HwMappingView>(hosts[0], cylenoLunGroups[0], mpView);
+                            return lunGroupTuple;
                         }
                         else
                         {

@@ -405,9 +405,8 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 // A reply without AVAILABLEHOSTLUNIDLIST throws here even though the code was 0.
                 _logger.Message(EStoragePluginLogLevels.SPLL_CloudPlugin, "Galvorio_log: available host lun id list: " + result["data"]["AVAILABLEHOSTLUNIDLIST"].ToString());
                 // The JSON array text is stripped of brackets and split on commas, so "[1,2,3]"
-                // becomes {1,2,3}; an empty array "[]" leaves one empty string, and StrToInt then
-                // throws.
-                hwMappingView.AvailableHostLUNIdList = Array.ConvertAll<String, Int32>(result["data"]["AVAILABLEHOSTLUNIDLIST"].ToString().Replace("[", "").Replace("]", "").Split(','), this.StrToInt);
+                // becomes {1,2,3} and an empty array "[]" becomes an empty list.
+                hwMappingView.AvailableHostLUNIdList = Array.ConvertAll<String, Int32>(result["data"]["AVAILABLEHOSTLUNIDLIST"].ToString().Replace("[", "").Replace("]", "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries), this.StrToInt);
 
             }
             else

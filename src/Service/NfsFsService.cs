@@ -22,8 +22,8 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
 
         /// <summary>
         /// Exposes a snapshot of the file system behind an NFS share through its .snapshot
-        /// directory and returns the export holding the snapshot path. Returns the export even when
-        /// some steps fail, logging those failures.
+        /// directory and returns the export holding the snapshot path. A refused auth client throws;
+        /// the later steps only log their failures.
         /// </summary>
         public HwNFSSnapshotExport GetNFSSnapshotExportByShareId(CGalvorioRESTClient _client, string _hostName, int _port, string snapshotId, string nfsShareId, string[] ipAddrs
             , INFSHost nfsHost)
@@ -547,7 +547,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 {
                     isSupportNfsClone = true;
                 }
-                else if (int.Parse(arr[1]) == 300 && int.Parse(arr[2]) >= 6 && int.Parse(arr[3]) >= 10)
+                else if (int.Parse(arr[1]) == 300 && arr.Length > 2 && (int.Parse(arr[2]) > 6 || int.Parse(arr[2]) == 6 && arr.Length > 3 && int.Parse(arr[3]) >= 10))
                 {
                     isSupportNfsClone = true;
                 }

@@ -368,9 +368,8 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             }
             else 
             {
-                // Other failures are only logged and never thrown, so callers go on as if the add
-                // had worked.
                 _logger.Error("Galvorio_log: add auth client to nfs share " + shareId + " failed with error : " + obj["error"]["description"].ToString());
+                throw new CStorageException("add auth client to nfs share " + shareId + " failed with error : " + obj["error"]["description"].ToString());
             }
         }
         
@@ -440,8 +439,8 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
         {
             List<HwAuthClient> authClients = getAuthClientByShareId(_client,_hostName,_port,shareId);
             string clientId="";
-            // If several clients share the name, the last one found wins. If none match, clientId
-            // stays "" and the DELETE goes to the collection URL without an id.
+            // If several clients share the name, the last one found wins. If none match, there is
+            // nothing to delete.
             foreach (HwAuthClient authClient in authClients)
             {
                 // The names are compared after trimming, and the comparison is case-sensitive.
@@ -449,6 +448,11 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 {
                     clientId = authClient.ID;
                 }
+            }
+            if ("".Equals(clientId))
+            {
+                _logger.Message(EStoragePluginLogLevels.Detailed, "Galvorio_log: " + hostIp + " is not an auth client of nfs share " + shareId);
+                return;
             }
             string gualocalhostrl = string.Format("https://{0}:{1}/deviceManager/rest/{2}/nfs_share_auth_client/{3}", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], clientId);
             //get vstoreId of the user
@@ -483,8 +487,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
         public void addAuthClientBySnapId(CGalvorioRESTClient _client, string _hostName, int _port, string snapId, INFSHost nfsHost)
         {
             // Every address is added with ACCESSVAL 0 on every share of the snapshot's file
-            // system; since each add swallows its own errors, the success message below is logged
-            // even when an add failed.
+            // system; an add the array refuses throws and stops the loop.
             List<HwNFSShare> shareList = getAllSharesBySnapId(_client, _hostName, _port, snapId);
             if (shareList.Count > 0) 
             {

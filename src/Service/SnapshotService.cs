@@ -12,6 +12,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
     using Internal;
     using Model;
     using System.Text.RegularExpressions;
+    using System.Web;
     using Utils;
 
     public class SnapshotService
@@ -46,8 +47,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             {
                 string url = "";
                 // A null volumeId lists snapshots of every LUN on the device. Each snapshot's
-                // VolumeId is still built from volumeId in that case, so all of them get the bare
-                // lun prefix.
+                // VolumeId is then built from its own PARENTID.
                 if (volumeId != null)
                 {
                     url = String.Format("https://{0}:{1}/deviceManager/rest/{2}/SNAPSHOT?" +
@@ -94,7 +94,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                                 HwConstants.LUN_SNAP_PREFIX + jsObj["data"][i]["ID"].ToString(),
                                 jsObj["data"][i]["DESCRIPTION"].ToString(),
                                 converTimeToUTC(jsObj["data"][i]["TIMESTAMP"].ToString(), deviceTimeZone, null),
-                                HwConstants.LUN_PREFIX + volumeId,
+                                HwConstants.LUN_PREFIX + (volumeId ?? jsObj["data"][i]["PARENTID"].ToString()),
                                 jsObj["data"][i]["HEALTHSTATUS"].ToString(), jsObj["data"][i]["RUNNINGSTATUS"].ToString()
                                 );
                             snapshot.SCSIUniqueId = jsObj["data"][i]["WWN"].ToString();
@@ -302,11 +302,10 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             //because input may be lun_5, but only 5 is needed,so replace.
             datasb.Append(volId.StartsWith(HwConstants.LUN_PREFIX) ? volId.Substring(4) : volId);
             datasb.Append("\",\"NAME\":\"");
-            // Name and description are concatenated straight into the JSON text without escaping.
-            // A quote or backslash in either value produces malformed JSON.
-            datasb.Append(snapshotName);
+            // Name and description are escaped as JSON string content.
+            datasb.Append(HttpUtility.JavaScriptStringEncode(snapshotName));
             datasb.Append("\",\"DESCRIPTION\":\"");
-            datasb.Append(description);
+            datasb.Append(HttpUtility.JavaScriptStringEncode(description));
             datasb.Append("\"}");
             var url = String.Format("https://{0}:{1}/deviceManager/rest/{2}/snapshot", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"]);
             string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
@@ -814,9 +813,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 deviceTimeZone.TimeZone = jsObj["data"][0]["CMO_SYS_TIME_ZONE"].ToString();
                 deviceTimeZone.TimeZoneName = jsObj["data"][0]["CMO_SYS_TIME_ZONE_NAME"].ToString();
                 deviceTimeZone.TimeZoneStyle = jsObj["data"][0]["CMO_SYS_TIME_ZONE_NAME_STYLE"].ToString();
-                // This assignment overwrites the TimeZoneStyle set on the line above with the DST
-                // flag.
-                deviceTimeZone.TimeZoneStyle = jsObj["data"][0]["CMO_SYS_TIME_ZONE_USE_DST"].ToString();
+                deviceTimeZone.TimeZoneDST = jsObj["data"][0]["CMO_SYS_TIME_ZONE_USE_DST"].ToString();
             }
             else
             {

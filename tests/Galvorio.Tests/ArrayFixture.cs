@@ -54,9 +54,9 @@ namespace Galvorio.Tests
             return new CGalvorioPluginActivator().CreateInstance();
         }
 
-        public IStorageClient Connect(string user = "admin", string password = "Admin@1234")
+        public IStorageClient Connect(string user = "admin", string password = "Admin@1234", IStoragePluginLogger logger = null)
         {
-            return Plugin().Connect("localhost", Port, new Credentials(user, password), new NullLogger());
+            return Plugin().Connect("localhost", Port, new Credentials(user, password), logger ?? new NullLogger());
         }
 
         /// <summary>What the array holds now: sessions, objects by type, host LUN ids.</summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Cyleno.Backup.PublicStoragePlugin.Interaction;
 
 namespace Galvorio.Tests
@@ -22,6 +23,22 @@ namespace Galvorio.Tests
         public void Message(string text, params object[] args) { }
 
         public void Message(EStoragePluginLogLevels logLevels, string text, params object[] args) { }
+
+        public void Warning(string text, params object[] args) { }
+
+        public void Error(string text, params object[] args) { }
+
+        public void Exception(Exception ex, string text, params object[] args) { }
+    }
+
+    /// <summary>Keeps the plug-in's info messages.</summary>
+    internal sealed class MessageLog : IStoragePluginLogger
+    {
+        public readonly List<string> Messages = new List<string>();
+
+        public void Message(string text, params object[] args) { Messages.Add(text); }
+
+        public void Message(EStoragePluginLogLevels logLevels, string text, params object[] args) { Messages.Add(text); }
 
         public void Warning(string text, params object[] args) { }
 

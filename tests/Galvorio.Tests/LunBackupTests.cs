@@ -15,7 +15,8 @@ namespace Galvorio.Tests
         [Fact]
         public void IscsiBackupCycle()
         {
-            using (var client = Array.Connect())
+            var log = new MessageLog();
+            using (var client = Array.Connect(logger: log))
             {
                 var snapshot = client.CreateBackupLUNSnapshot(client.GetLUN("11"), "job");
                 Assert.StartsWith("HwCylenoBackup_", snapshot.Name);
@@ -24,6 +25,7 @@ namespace Galvorio.Tests
                 Assert.Equal(new[] { "192.168.10.10", "192.168.10.11" }, exports.Select(e => e.IPAddress));
                 Assert.Equal("iqn.2006-08.com.galvorio:array01:20400:192.168.10.10", exports[0].IQN);
                 Assert.All(exports, e => Assert.Equal(1, e.LUNNumber));
+                Assert.Contains(log.Messages, m => m.Contains("LUNNumber : 1 |"));
                 Assert.True(Exposed(snapshot.Id));
                 var arrayHost = Objects("host").Single(h => ((string)h["NAME"]).StartsWith("HwCylenoHost_"));
                 Assert.Equal("1", (string)arrayHost["OPERATIONSYSTEM"]);
@@ -32,6 +34,10 @@ namespace Galvorio.Tests
                 {
                     Assert.Single(Objects(type), o => ((string)o["NAME"]).StartsWith("HwCyleno"));
                 }
+                // Hosts it was not exported to take nothing away.
+                client.UnexportBackupLUNSnapshot(snapshot.Id, new IscsiHost { IQN = "iqn.2026-01.com.example:proxy03" });
+                client.UnexportBackupLUNSnapshot(snapshot.Id, new FcHost());
+                Assert.True(Exposed(snapshot.Id));
                 client.UnexportBackupLUNSnapshot(snapshot.Id, host);
                 Assert.False(Exposed(snapshot.Id));
                 client.DeleteBackupLUNSnapshot(snapshot.Id);
@@ -54,6 +60,18 @@ namespace Galvorio.Tests
                 Assert.False(Exposed(snapshot.Id));
                 client.DeleteBackupLUNSnapshot(snapshot.Id);
                 Assert.DoesNotContain(Objects("snapshot"), s => (string)s["NAME"] == snapshot.Name);
+            }
+        }
+
+        [Fact]
+        public void FcUnexportFindsTheLunGroupAmongTheHostGroupsViews()
+        {
+            // The plug-in's host group also sits in a view of the array's admin that has no LUN group.
+            Array.Reset("two-views.json");
+            using (var client = Array.Connect())
+            {
+                client.UnexportBackupLUNSnapshot("lun_snap_301", new FcHost());
+                Assert.False(Exposed("lun_snap_301"));
             }
         }
 

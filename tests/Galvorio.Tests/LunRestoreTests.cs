@@ -42,6 +42,8 @@ namespace Galvorio.Tests
                 Assert.Equal(2, client.ExportRestoreLUNSnapshotClone(clone.Id, host).Length);
                 Assert.Equal("7", (string)Objects("host").Single(h => ((string)h["NAME"]).StartsWith("HwCylenoHost_"))["OPERATIONSYSTEM"]);
                 client.UnexportRestoreLUNSnapshotClone(clone.Id, host);
+                // A repeated unexport finds nothing left to take down.
+                client.UnexportRestoreLUNSnapshotClone(clone.Id, host);
                 AssertUnexportedAndDelete(client, clone);
             }
         }
@@ -54,6 +56,7 @@ namespace Galvorio.Tests
                 var clone = CloneAndGet(client);
                 Assert.Equal(2, client.ExportRestoreLUNSnapshotClone(clone.Id, new FcHost()).Length);
                 Assert.Equal("true", (string)Objects("snapshot").Single(s => (string)s["NAME"] == clone.Name)["EXPOSEDTOINITIATOR"]);
+                client.UnexportRestoreLUNSnapshotClone(clone.Id, new FcHost());
                 client.UnexportRestoreLUNSnapshotClone(clone.Id, new FcHost());
                 AssertUnexportedAndDelete(client, clone);
             }

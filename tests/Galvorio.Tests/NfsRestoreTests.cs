@@ -1,4 +1,5 @@
 using System.Linq;
+using Cyleno.Backup.PublicStoragePlugin.Interaction;
 using Xunit;
 
 namespace Galvorio.Tests
@@ -30,10 +31,14 @@ namespace Galvorio.Tests
                 Assert.All(clients, c => Assert.Equal("1", (string)c["ACCESSVAL"]));
                 client.UnexportRestoreNFSShareClone(clone.Id, host);
                 Assert.DoesNotContain(Objects("nfs_share_auth_client"), c => (string)c["PARENTID"] == clone.Id);
+                // A repeated unexport finds no client to remove.
+                client.UnexportRestoreNFSShareClone(clone.Id, host);
 
                 client.DeleteRestoreNFSShareClone(clone.Id);
                 Assert.DoesNotContain(Objects("filesystem"), f => (string)f["NAME"] == clone.Name);
                 Assert.DoesNotContain(Objects("nfshare"), s => (string)s["ID"] == clone.Id);
+                // The array refuses the host's clients on a share that is gone.
+                Assert.Throws<CStorageException>(() => client.ExportRestoreNFSShareClone(clone.Id, host));
             }
         }
     }

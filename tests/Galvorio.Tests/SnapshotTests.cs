@@ -16,13 +16,14 @@ namespace Galvorio.Tests
         {
             using (var client = Array.Connect())
             {
-                var snapshot = client.CreateVolumeSnapshot(volumeId, "before_upgrade", "made by a test");
+                var snapshot = client.CreateVolumeSnapshot(volumeId, "before_upgrade", "made by \"a test\"");
                 Assert.StartsWith(prefix, snapshot.Id);
                 var onArray = Objects(type).Single(s => (string)s["NAME"] == "before_upgrade");
                 Assert.Equal(volumeId.Substring(4), (string)onArray["PARENTID"]);
                 if (type == "snapshot")
                 {
                     Assert.Equal("43", (string)onArray["RUNNINGSTATUS"]);
+                    Assert.Equal("made by \"a test\"", (string)onArray["DESCRIPTION"]);
                 }
                 Assert.Contains(client.GetSnapshots(volumeId), s => s.Id == snapshot.Id);
                 client.DeleteVolumeSnapshot(volumeId, snapshot.Id);

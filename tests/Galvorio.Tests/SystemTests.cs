@@ -39,6 +39,16 @@ namespace Galvorio.Tests
         }
 
         [Fact]
+        public void LaterV300ReleasesCloneFileSystems()
+        {
+            Array.Reset("v300r007.json");
+            using (var client = Array.Connect())
+            {
+                Assert.Equal(EStorageProtocols.NFS, client.GetSupportedProtocols());
+            }
+        }
+
+        [Fact]
         public void ArrayWithNoProtocolThrows()
         {
             Array.Reset("no-protocols.json");

@@ -75,7 +75,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Client.Cases.GalvorioUT.util
                     {
                         result.Append(property.Name);
                         result.Append(" : ");
-                        result.Append(value == null ? "" : ((value is String || value is string) ? value.ToString() : getObjectPropertyInfo(value)));
+                        result.Append(value == null ? "" : ((value is String || value is string || value is ValueType) ? value.ToString() : getObjectPropertyInfo(value)));
                         result.Append(" | ");
                     }
                 }
