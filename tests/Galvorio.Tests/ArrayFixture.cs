@@ -56,7 +56,7 @@ namespace Galvorio.Tests
 
         public IStorageClient Connect(string user = "admin", string password = "Admin@1234", IStoragePluginLogger logger = null)
         {
-            return Plugin().Connect("localhost", Port, new Credentials(user, password), logger ?? new NullLogger());
+            return Plugin().Connect("localhost", Port, new Credentials(user, password), logger ?? new MessageLog());
         }
 
         /// <summary>What the array holds now: sessions, objects by type, host LUN ids.</summary>

@@ -18,19 +18,6 @@ namespace Galvorio.Tests
         public string Password { get; }
     }
 
-    internal sealed class NullLogger : IStoragePluginLogger
-    {
-        public void Message(string text, params object[] args) { }
-
-        public void Message(EStoragePluginLogLevels logLevels, string text, params object[] args) { }
-
-        public void Warning(string text, params object[] args) { }
-
-        public void Error(string text, params object[] args) { }
-
-        public void Exception(Exception ex, string text, params object[] args) { }
-    }
-
     /// <summary>Keeps the plug-in's info messages.</summary>
     internal sealed class MessageLog : IStoragePluginLogger
     {
