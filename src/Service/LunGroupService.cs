@@ -824,7 +824,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             if (0 == resultCode && null != postInfo["data"])
             {
                 int resultSize = postInfo["data"].ToArray().Length;
-                bool isVeemLunGroup = false;
+                bool isCylenoLunGroup = false;
                 for (int loop = 0; loop < resultSize; loop++)
                 {
                     if (((JObject)postInfo["data"][loop])["NAME"].ToString().StartsWith("HwCylenoLunGroup_"))
@@ -832,11 +832,11 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                         hwLunGroup = new HwLunGroup();
                         hwLunGroup.Name = (postInfo["data"][loop]["NAME"]).ToString();
                         hwLunGroup.ID = (postInfo["data"][loop]["ID"]).ToString();
-                        isVeemLunGroup = true;
+                        isCylenoLunGroup = true;
                         break;
                     }
                 }
-                if (!isVeemLunGroup)
+                if (!isCylenoLunGroup)
                 {
                     hwLunGroup = new HwLunGroup();
                     hwLunGroup.Name = (postInfo["data"][0]["NAME"]).ToString();

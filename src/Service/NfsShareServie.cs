@@ -30,17 +30,17 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 // Pages of 100 are requested as [0-100], [100-200] and so on; the loop stops on
                 // the first page with fewer than 100 rows, an empty page, a missing "data" field
                 // or an error code.
-                string gualocalhosttrl = string.Format("https://{0}:{1}/deviceManager/rest/{2}/nfshare?range=[{3}-{4}]", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], currentStartIndex * 100, (currentStartIndex + 1) * 100);
+                string url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/nfshare?range=[{3}-{4}]", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], currentStartIndex * 100, (currentStartIndex + 1) * 100);
                 //get vstoreId of the user
                 string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
                 // A vstoreId of "" or "0" adds no filter, so the query runs without vstore
                 // scoping; any other value is appended as a query parameter.
                 if (!"".Equals(vstoreId) && !"0".Equals(vstoreId))
                 {
-                    gualocalhosttrl = string.Format("{0}&vstoreId={1}", gualocalhosttrl, vstoreId);
+                    url = string.Format("{0}&vstoreId={1}", url, vstoreId);
                 }
 
-                string resultstr = _client.SendRequest(gualocalhosttrl, null, "GET");
+                string resultstr = _client.SendRequest(url, null, "GET");
 
                 JObject obj = JsonConvert.DeserializeObject<JObject>(resultstr);
                 // Every response is expected to carry error.code; a missing "error" object or a
@@ -100,15 +100,15 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 // The FSID filter takes the bare id, so a leading "nfs_" is stripped; the shares
                 // built below carry the id with "nfs_" always present, whichever form was passed
                 // in.
-                string gualocalhostrl = string.Format("https://{0}:{1}/deviceManager/rest/{2}/nfshare?filter=FSID::{3}&range=[{4}-{5}]", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"],nfsFsId.StartsWith("nfs_")? nfsFsId.Substring(4): nfsFsId, currentStartIndex * 100, (currentStartIndex + 1) * 100);
+                string url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/nfshare?filter=FSID::{3}&range=[{4}-{5}]", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"],nfsFsId.StartsWith("nfs_")? nfsFsId.Substring(4): nfsFsId, currentStartIndex * 100, (currentStartIndex + 1) * 100);
                 //get vstoreId of the user
                 string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
                 if (!"".Equals(vstoreId) && !"0".Equals(vstoreId))
                 {
-                    gualocalhostrl = string.Format("{0}&vstoreId={1}", gualocalhostrl, vstoreId);
+                    url = string.Format("{0}&vstoreId={1}", url, vstoreId);
                 }
 
-                string resultstr = _client.SendRequest(gualocalhostrl, null, "GET");
+                string resultstr = _client.SendRequest(url, null, "GET");
                 JObject obj = JsonConvert.DeserializeObject<JObject>(resultstr);
                 int errorCode = Convert.ToInt32(obj["error"]["code"].ToString());
                 if (errorCode == 0 && obj["data"] != null)
@@ -157,15 +157,15 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             int currentStartIndex = 0;
             while (true)
             {
-                string gualocalhostrl = string.Format("https://{0}:{1}/deviceManager/rest/{2}/nfshare?filter=SHAREPATH::{3}&range=[{4}-{5}]", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], sharePath, currentStartIndex * 100, (currentStartIndex + 1) * 100);
+                string url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/nfshare?filter=SHAREPATH::{3}&range=[{4}-{5}]", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], sharePath, currentStartIndex * 100, (currentStartIndex + 1) * 100);
                 //get vstoreId of the user
                 string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
                 if (!"".Equals(vstoreId) && !"0".Equals(vstoreId))
                 {
-                    gualocalhostrl = string.Format("{0}&vstoreId={1}", gualocalhostrl, vstoreId);
+                    url = string.Format("{0}&vstoreId={1}", url, vstoreId);
                 }
 
-                string resultstr = _client.SendRequest(gualocalhostrl, null, "GET");
+                string resultstr = _client.SendRequest(url, null, "GET");
                 JObject obj = JsonConvert.DeserializeObject<JObject>(resultstr);
                 int errorCode = Convert.ToInt32(obj["error"]["code"].ToString());
                 if (errorCode == 0 && obj["data"] != null)
@@ -219,16 +219,16 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
         {
             HwNFSExport hwNfsExport = GetNfsExport(_client, _hostName, _port);
             HwNFSShare result = null;
-            string gualocalhostrl = string.Format("https://{0}:{1}/deviceManager/rest/{2}/nfshare/{3}", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], nfsShareId);
+            string url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/nfshare/{3}", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], nfsShareId);
             //get vstoreId of the user
             string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
             if (!"".Equals(vstoreId) && !"0".Equals(vstoreId))
             {
                 // This URL has no query string yet, so vstoreId is added with "?" rather than "&".
-                gualocalhostrl = string.Format("{0}?vstoreId={1}", gualocalhostrl, vstoreId);
+                url = string.Format("{0}?vstoreId={1}", url, vstoreId);
             }
             
-            string resultstr = _client.SendRequest(gualocalhostrl, null, "GET");
+            string resultstr = _client.SendRequest(url, null, "GET");
             _logger.Message(EStoragePluginLogLevels.Detailed, "Galvorio_log: result string : " + resultstr);
 
             JObject obj = JsonConvert.DeserializeObject<JObject>(resultstr);
@@ -261,15 +261,15 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             List<string> iPAddresses = new List<string>();
             int currentStartIndex = 0;
             // Only the first 100 logical interfaces are read; this query is not paged.
-            string gualocalhostrl = string.Format("https://{0}:{1}/deviceManager/rest/{2}/lif?range=[{3}-{4}]", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], currentStartIndex * 100, 100);
+            string url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/lif?range=[{3}-{4}]", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], currentStartIndex * 100, 100);
             //get vstoreId of the user
             string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
             if (!"".Equals(vstoreId) && !"0".Equals(vstoreId))
             {
-                gualocalhostrl = string.Format("{0}&vstoreId={1}", gualocalhostrl, vstoreId);
+                url = string.Format("{0}&vstoreId={1}", url, vstoreId);
             }
             
-            string resultstr = _client.SendRequest(gualocalhostrl, null, "GET");
+            string resultstr = _client.SendRequest(url, null, "GET");
             JObject obj = JsonConvert.DeserializeObject<JObject>(resultstr);
             int errorCode = Convert.ToInt32(obj["error"]["code"].ToString());
             if (errorCode == 0 && obj["data"] != null)
@@ -310,15 +310,15 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
         }
         public void DeleteNfsShare(CGalvorioRESTClient _client, string _hostName, int _port, string shareId)
         {
-            string gualocalhostrl = string.Format("https://{0}:{1}/deviceManager/rest/{2}/NFSHARE/{3}", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], shareId);
+            string url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/NFSHARE/{3}", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], shareId);
             //get vstoreId of the user
             string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
             if (!"".Equals(vstoreId) && !"0".Equals(vstoreId))
             {
-                gualocalhostrl = string.Format("{0}?vstoreId={1}", gualocalhostrl, vstoreId);
+                url = string.Format("{0}?vstoreId={1}", url, vstoreId);
             }
             
-            string resultstr = _client.SendRequest(gualocalhostrl, null, "DELETE");
+            string resultstr = _client.SendRequest(url, null, "DELETE");
             JObject obj = JsonConvert.DeserializeObject<JObject>(resultstr);
             int errorCode = Convert.ToInt32(obj["error"]["code"].ToString());
             if (errorCode == 0)
@@ -347,15 +347,15 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             // changes the body. The squash flags, SECURE and SYNC are fixed; only ACCESSVAL
             // varies.
             string postBodyStr = @"{""TYPE"":16409,""PARENTID"":""" + shareId + @""",""NAME"":""" + hostIP + @""",""ACCESSVAL"":" + accessVal + @",""SYNC"":0,""ALLSQUASH"":1,""ROOTSQUASH"":1,""SECURE"":1}";
-            string gualocalhostrl = string.Format("https://{0}:{1}/deviceManager/rest/{2}/NFS_SHARE_AUTH_CLIENT", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"]);
+            string url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/NFS_SHARE_AUTH_CLIENT", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"]);
             //get vstoreId of the user
             string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
             if (!"".Equals(vstoreId) && !"0".Equals(vstoreId))
             {
-                gualocalhostrl = string.Format("{0}?vstoreId={1}", gualocalhostrl, vstoreId);
+                url = string.Format("{0}?vstoreId={1}", url, vstoreId);
             }
             
-            string resultstr = _client.SendRequest(gualocalhostrl, postBodyStr, "POST");
+            string resultstr = _client.SendRequest(url, postBodyStr, "POST");
             JObject obj = JsonConvert.DeserializeObject<JObject>(resultstr);
             int errorCode = Convert.ToInt32(obj["error"]["code"].ToString());
             if (errorCode == 0)
@@ -387,16 +387,16 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             while (true)
             {
                 // Paged the same way as the share lists, filtered by the parent share id.
-                string gualocalhostrl = string.Format("https://{0}:{1}/deviceManager/rest/{2}/nfs_share_auth_client?filter=PARENTID::{3}&range=[{4}-{5}]"
+                string url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/nfs_share_auth_client?filter=PARENTID::{3}&range=[{4}-{5}]"
                     , _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"],shareId, currentStartIndex * 100, (currentStartIndex + 1) * 100);
                 //get vstoreId of the user
                 string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
                 if (!"".Equals(vstoreId) && !"0".Equals(vstoreId))
                 {
-                    gualocalhostrl = string.Format("{0}&vstoreId={1}", gualocalhostrl, vstoreId);
+                    url = string.Format("{0}&vstoreId={1}", url, vstoreId);
                 }
                 
-                string resultstr = _client.SendRequest(gualocalhostrl, null, "GET");
+                string resultstr = _client.SendRequest(url, null, "GET");
                 JObject obj = JsonConvert.DeserializeObject<JObject>(resultstr);
                 int errorCode = Convert.ToInt32(obj["error"]["code"].ToString());
                 if (errorCode == 0 && obj["data"] != null)
@@ -454,15 +454,15 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 _logger.Message(EStoragePluginLogLevels.Detailed, "Galvorio_log: " + hostIp + " is not an auth client of nfs share " + shareId);
                 return;
             }
-            string gualocalhostrl = string.Format("https://{0}:{1}/deviceManager/rest/{2}/nfs_share_auth_client/{3}", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], clientId);
+            string url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/nfs_share_auth_client/{3}", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], clientId);
             //get vstoreId of the user
             string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
             if (!"".Equals(vstoreId) && !"0".Equals(vstoreId))
             {
-                gualocalhostrl = string.Format("{0}?vstoreId={1}", gualocalhostrl, vstoreId);
+                url = string.Format("{0}?vstoreId={1}", url, vstoreId);
             }
             
-            string resultstr = _client.SendRequest(gualocalhostrl, null, "DELETE");
+            string resultstr = _client.SendRequest(url, null, "DELETE");
             JObject obj = JsonConvert.DeserializeObject<JObject>(resultstr);
             int errorCode = Convert.ToInt32(obj["error"]["code"].ToString());
             if (errorCode == 0)

@@ -891,23 +891,23 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             }
             // Removes the leading sign so only "HH:mm" remains to be parsed. For example "+08:00"
             // becomes "08:00".
-            var vargua = Regex.Replace(deviceTimeZone.TimeZone, "^[\\+-]+", "");
+            var offsetText = Regex.Replace(deviceTimeZone.TimeZone, "^[\\+-]+", "");
             DateTimeFormatInfo dtFormat = new DateTimeFormatInfo();
             dtFormat.ShortDatePattern = "HH:mm";
             // Only Hour and Minute are read from this parse. The date part is whatever
             // DateTime.Parse fills in and does not matter here.
-            DateTime vargua_ = DateTime.Parse(vargua, dtFormat);
+            DateTime offset = DateTime.Parse(offsetText, dtFormat);
             if (isPositive.Equals("+"))
             {
                 // A zone east of UTC is ahead, so the offset is subtracted. For example "+08:00"
                 // with timestamp 1500028800 gives 1500028800 - 8*3600 = 1500000000.
-                result = (double.Parse(localTIMESTAMP) - vargua_.Hour * HOUT_SEC - vargua_.Minute * MINUTIE_SEC).ToString();
+                result = (double.Parse(localTIMESTAMP) - offset.Hour * HOUT_SEC - offset.Minute * MINUTIE_SEC).ToString();
             }
             else
             {
                 // A zone west of UTC is behind, so the offset is added. For example "-05:30" adds
                 // 5*3600 + 30*60 = 19800 seconds.
-                result = (double.Parse(localTIMESTAMP) + vargua_.Hour * HOUT_SEC + vargua_.Minute * MINUTIE_SEC).ToString();
+                result = (double.Parse(localTIMESTAMP) + offset.Hour * HOUT_SEC + offset.Minute * MINUTIE_SEC).ToString();
             }
 
             return result;
