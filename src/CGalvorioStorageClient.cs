@@ -558,7 +558,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio
                 _logger.Error("Galvorio_log: LUN napshot create failed with error : " + e.ToString());
                 throw new Interaction.CStorageException(e.Message);
             }
-            return (IStorageLUNSnapshot)lunSnap;
+            return lunSnap;
         }
 
         public void DeleteBackupLUNSnapshot(String lunSnapshotId)

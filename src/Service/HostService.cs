@@ -59,20 +59,20 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             {
               _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], hostId
             });
-            string mes = _client.SendRequest(sRequest, (string)null, "GET");
+            string mes = _client.SendRequest(sRequest, null, "GET");
             JObject jo = JsonConvert.DeserializeObject<JObject>(mes);
             // Every reply is expected to carry error.code. If the "error" object is missing, this
             // line throws a NullReferenceException rather than reporting a failure.
-            int errorCode = Convert.ToInt32(((object)jo["error"]["code"]).ToString());
+            int errorCode = Convert.ToInt32(jo["error"]["code"].ToString());
             if (errorCode == 0 && jo["data"] != null)
             {
-                int arrLength = ((IEnumerable<JToken>)jo["data"]).ToArray<JToken>().Length;
-                this._logger.Message(EStoragePluginLogLevels.slInfo, "Galvorio_log: Current query result size of iSCSI host link list : " + arrLength.ToString() + " host id is : " + hostId, new object[0]);
+                int arrLength = jo["data"].ToArray().Length;
+                this._logger.Message(EStoragePluginLogLevels.slInfo, "Galvorio_log: Current query result size of iSCSI host link list : " + arrLength.ToString() + " host id is : " + hostId);
                 for (int i = 0; i < arrLength; ++i)
                 {
                     // Entries whose TARGET_PORT_WWN is empty are skipped. If the field is missing
                     // entirely, the indexer returns null and this ToString call throws.
-                    string hostLinkName = ((object)jo["data"][i]["TARGET_PORT_WWN"]).ToString();
+                    string hostLinkName = jo["data"][i]["TARGET_PORT_WWN"].ToString();
                     if (hostLinkName != null && !"".Equals(hostLinkName))
                         hostLinkTargetNameList.Add(hostLinkName);
                 }
@@ -83,7 +83,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 // list without logging.
                 if (errorCode != 0)
                 {
-                    this._logger.Error("Galvorio_log: Get host link Target info failed with error code : " + ((object)jo["error"]["code"]) + " error message : " + ((object)jo["error"]["description"]), new object[0]);
+                    this._logger.Error("Galvorio_log: Get host link Target info failed with error code : " + jo["error"]["code"] + " error message : " + jo["error"]["description"]);
                 }
             }
             return hostLinkTargetNameList;
@@ -131,23 +131,23 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 // is appended with '&' here because the URL already has a query string.
                 if (!"".Equals(vstoreId) && !"0".Equals(vstoreId))
                 {
-                    sRequest = string.Format("{0}&vstoreId={1}", (object)sRequest, (object)vstoreId);
+                    sRequest = string.Format("{0}&vstoreId={1}", sRequest, vstoreId);
                 }
-                string mes = _client.SendRequest(sRequest, (string)null, "GET");
+                string mes = _client.SendRequest(sRequest, null, "GET");
                 JObject jo = JsonConvert.DeserializeObject<JObject>(mes);
-                int errorCode = Convert.ToInt32(((object)jo["error"]["code"]).ToString());
+                int errorCode = Convert.ToInt32(jo["error"]["code"].ToString());
                 if (errorCode == 0 && jo["data"] != null)
                 {
-                    int arrLength = ((IEnumerable<JToken>)jo["data"]).ToArray<JToken>().Length;
-                    this._logger.Message(EStoragePluginLogLevels.slInfo, "Galvorio_log: Current query result size of host list : " + arrLength.ToString(), new object[0]);
+                    int arrLength = jo["data"].ToArray().Length;
+                    this._logger.Message(EStoragePluginLogLevels.slInfo, "Galvorio_log: Current query result size of host list : " + arrLength.ToString());
                     // A page larger than 100 is treated like an empty one and ends the loop, and
                     // the entries on that page are dropped.
                     if (arrLength > 0 && arrLength <= 100)
                     {
                         for (int i = 0; i < arrLength; ++i)
                         {
-                            HwHost h = new HwHost(((object)jo["data"][i]["NAME"]).ToString(), 
-                                ((object)jo["data"][i]["ID"]).ToString());
+                            HwHost h = new HwHost(jo["data"][i]["NAME"].ToString(), 
+                                jo["data"][i]["ID"].ToString());
                             result.Add(h);
                         }
                         if (arrLength == 100)
@@ -170,7 +170,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                     // at info level only.
                     if (errorCode != 0)
                     {
-                        this._logger.Message(EStoragePluginLogLevels.slInfo, "Galvorio_log: Get all hosts failed with error code : " + ((object)jo["error"]["code"]) + " error message : " + ((object)jo["error"]["description"]), new object[0]);                        
+                        this._logger.Message(EStoragePluginLogLevels.slInfo, "Galvorio_log: Get all hosts failed with error code : " + jo["error"]["code"] + " error message : " + jo["error"]["description"]);                        
                         break;
                     }
                     break;
@@ -188,13 +188,13 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
         public string GetStorageName(CGalvorioRESTClient _client, string _hostName, int _port)
         {
             StringBuilder storageName = new StringBuilder();
-            string sRequest = string.Format(@"https://{0}:{1}/deviceManager/rest/{2}/system/", (object)_hostName, (object)_port, (object)_client.tokenSnForDevices[_hostName]["deviceId"]);
-            string mes = _client.SendRequest(sRequest, (string)null, "GET");
+            string sRequest = string.Format(@"https://{0}:{1}/deviceManager/rest/{2}/system/", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"]);
+            string mes = _client.SendRequest(sRequest, null, "GET");
             JObject jo = JsonConvert.DeserializeObject<JObject>(mes);
-            int errorCode = Convert.ToInt32(((object)jo["error"]["code"]).ToString());
+            int errorCode = Convert.ToInt32(jo["error"]["code"].ToString());
             if (errorCode == 0 && jo["data"] != null)
             {
-                storageName.Append(((object)jo["data"]["NAME"]).ToString());
+                storageName.Append(jo["data"]["NAME"].ToString());
                 // Only an empty vstoreId skips the suffix here, so "0" still triggers a vstore
                 // name lookup. This differs from the checks that build the URLs.
                 if (!_client.tokenSnForDevices[_hostName]["vstoreId"].Equals(""))
@@ -202,15 +202,15 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                     storageName.Append(".");
                     storageName.Append(SingletonContainer.Instance().getSingleton<SystemService>(this._logger).GetVstoreName(_client, _hostName, _port, _client.tokenSnForDevices[_hostName]["vstoreId"]));
                 }
-                this._logger.Message(EStoragePluginLogLevels.slInfo, "Galvorio_log: Get storage name is : " + storageName, new object[0]);
+                this._logger.Message(EStoragePluginLogLevels.slInfo, "Galvorio_log: Get storage name is : " + storageName);
             }
             else
             {
                 // A zero error code with no "data" returns an empty string rather than throwing.
                 if (errorCode != 0)
                 {
-                    this._logger.Error("Galvorio_log: Get storage name failed with error code : " + ((object)jo["error"]["code"]) + " error message : " + ((object)jo["error"]["description"]), new object[0]);
-                    throw new CStorageException(((object)jo["error"]["description"]).ToString(), new object[0]);
+                    this._logger.Error("Galvorio_log: Get storage name failed with error code : " + jo["error"]["code"] + " error message : " + jo["error"]["description"]);
+                    throw new CStorageException(jo["error"]["description"].ToString());
                 }
             }
             return storageName.ToString();
@@ -240,20 +240,20 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
                 if (!"".Equals(vstoreId) && !"0".Equals(vstoreId))
                 {
-                    sRequest = string.Format("{0}&vstoreId={1}", (object)sRequest, (object)vstoreId);
+                    sRequest = string.Format("{0}&vstoreId={1}", sRequest, vstoreId);
                 }
-                string mes = _client.SendRequest(sRequest, (string)null, "GET");
+                string mes = _client.SendRequest(sRequest, null, "GET");
                 JObject jo = JsonConvert.DeserializeObject<JObject>(mes);
-                int errorCode = Convert.ToInt32(((object)jo["error"]["code"]).ToString());
+                int errorCode = Convert.ToInt32(jo["error"]["code"].ToString());
                 if (errorCode == 0 && jo["data"] != null)//success
                 {
-                    int arrLength = ((IEnumerable<JToken>)jo["data"]).ToArray<JToken>().Length;
-                    this._logger.Message(EStoragePluginLogLevels.slInfo, "Galvorio_log: Current query result size of host group list : " + arrLength.ToString(), new object[0]);
+                    int arrLength = jo["data"].ToArray().Length;
+                    this._logger.Message(EStoragePluginLogLevels.slInfo, "Galvorio_log: Current query result size of host group list : " + arrLength.ToString());
                     if (arrLength > 0 && arrLength <= 100)
                     {
                         for (int i = 0; i < arrLength; ++i)
                         {
-                            HwHostGroup h = new HwHostGroup(((object)jo["data"][i]["NAME"]).ToString(), ((object)jo["data"][i]["ID"]).ToString());
+                            HwHostGroup h = new HwHostGroup(jo["data"][i]["NAME"].ToString(), jo["data"][i]["ID"].ToString());
                             result.Add(h);
                         }
                         if (arrLength == 100)
@@ -275,7 +275,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                     // logged only at info level.
                     if (errorCode != 0)//error
                     {
-                        this._logger.Message(EStoragePluginLogLevels.slInfo, "Galvorio_log: Associate query host group failed with error code : " + ((object)jo["error"]["code"]) + " error message : " + ((object)jo["error"]["description"]), new object[0]);
+                        this._logger.Message(EStoragePluginLogLevels.slInfo, "Galvorio_log: Associate query host group failed with error code : " + jo["error"]["code"] + " error message : " + jo["error"]["description"]);
                         break;
                     }
                     break;
@@ -310,20 +310,20 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
                 if (!"".Equals(vstoreId) && !"0".Equals(vstoreId))
                 {
-                    sRequest = string.Format("{0}&vstoreId={1}", (object)sRequest, (object)vstoreId);
+                    sRequest = string.Format("{0}&vstoreId={1}", sRequest, vstoreId);
                 }
-                string mes = _client.SendRequest(sRequest, (string)null, "GET");
+                string mes = _client.SendRequest(sRequest, null, "GET");
                 JObject jo = JsonConvert.DeserializeObject<JObject>(mes);
-                int errorCode = Convert.ToInt32(((object)jo["error"]["code"]).ToString());
+                int errorCode = Convert.ToInt32(jo["error"]["code"].ToString());
                 if (errorCode == 0 && jo["data"] != null)//success
                 {
-                    int arrLength = ((IEnumerable<JToken>)jo["data"]).ToArray<JToken>().Length;
-                    this._logger.Message(EStoragePluginLogLevels.slInfo, "Galvorio_log: Current query result size of host list : " + arrLength.ToString(), new object[0]);
+                    int arrLength = jo["data"].ToArray().Length;
+                    this._logger.Message(EStoragePluginLogLevels.slInfo, "Galvorio_log: Current query result size of host list : " + arrLength.ToString());
                     if (arrLength > 0 && arrLength <= 100)
                     {
                         for (int i = 0; i < arrLength; ++i)
                         {
-                            HwHost h = new HwHost(((object)jo["data"][i]["NAME"]).ToString(), ((object)jo["data"][i]["ID"]).ToString());
+                            HwHost h = new HwHost(jo["data"][i]["NAME"].ToString(), jo["data"][i]["ID"].ToString());
                             result.Add(h);
                         }
                         if (arrLength == 100)
@@ -344,7 +344,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 else {
                     if (errorCode != 0)//error
                     {
-                        this._logger.Error("Galvorio_log: Associate query hosts failed with error code : " + ((object)jo["error"]["code"]) + " error message : " + ((object)jo["error"]["description"]), new object[0]);
+                        this._logger.Error("Galvorio_log: Associate query hosts failed with error code : " + jo["error"]["code"] + " error message : " + jo["error"]["description"]);
                     }
                     break;
                 }
@@ -372,21 +372,21 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
             if (!"".Equals(vstoreId) && !"0".Equals(vstoreId))
             {
-                sRequest = string.Format("{0}&vstoreId={1}", (object)sRequest, (object)vstoreId);
+                sRequest = string.Format("{0}&vstoreId={1}", sRequest, vstoreId);
             }
-            string mes = _client.SendRequest(sRequest, (string)null, "GET");
+            string mes = _client.SendRequest(sRequest, null, "GET");
             JObject jo = JsonConvert.DeserializeObject<JObject>(mes);
-            int errorCode = Convert.ToInt32(((object)jo["error"]["code"]).ToString());
+            int errorCode = Convert.ToInt32(jo["error"]["code"].ToString());
             if (errorCode == 0 && jo["data"] != null && jo["data"].HasValues)
             {
                 // The first match is taken.
-                hostId = ((object)jo["data"][0]["ID"]).ToString();
+                hostId = jo["data"][0]["ID"].ToString();
             }
             else
             {
                 if (errorCode != 0)
                 {
-                    this._logger.Error("Galvorio_log: Get host id by host name failed with error code : " + ((object)jo["error"]["code"]) + " error message : " + ((object)jo["error"]["description"]), new object[0]);
+                    this._logger.Error("Galvorio_log: Get host id by host name failed with error code : " + jo["error"]["code"] + " error message : " + jo["error"]["description"]);
                 }
             }
             // Returns "" when nothing is found or the array reports an error. Callers have to
@@ -475,30 +475,30 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             // The OS enum is sent as its integer value. The JSON is built by hand, which is fine
             // here only because the generated name contains no quotes.
             parme.Append("\", \"OPERATIONSYSTEM\":"+((int)iScsiHost.OS)+"}");
-            string sRequest = string.Format(@"https://{0}:{1}/deviceManager/rest/{2}/host", (object)_hostName, (object)_port, (object)_client.tokenSnForDevices[_hostName]["deviceId"]);
+            string sRequest = string.Format(@"https://{0}:{1}/deviceManager/rest/{2}/host", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"]);
             string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
             if (!"".Equals(vstoreId) && !"0".Equals(vstoreId))
             {
                 // This URL has no query string yet, so the vstore parameter starts with '?'.
-                sRequest = string.Format("{0}?vstoreId={1}", (object)sRequest, (object)vstoreId);
+                sRequest = string.Format("{0}?vstoreId={1}", sRequest, vstoreId);
             }
             string mes = _client.SendRequest(sRequest, parme.ToString(), "POST");
             JObject jo = JsonConvert.DeserializeObject<JObject>(mes);
-            int errorCode = Convert.ToInt32(((object)jo["error"]["code"]).ToString());
+            int errorCode = Convert.ToInt32(jo["error"]["code"].ToString());
             // If creation fails, the error is logged and the method returns normally, leaving
             // iScsiHost without ID and Name. Callers must check ID.
             if (errorCode == 0)
             {
                 // add ISCSI to host
-                bool success = SingletonContainer.Instance().getSingleton<ISCSIService>(this._logger).addIScsiInit2Host(_client, _hostName, _port, iScsiHost.IQN, ((object)jo["data"]["ID"]).ToString());
+                bool success = SingletonContainer.Instance().getSingleton<ISCSIService>(this._logger).addIScsiInit2Host(_client, _hostName, _port, iScsiHost.IQN, jo["data"]["ID"].ToString());
                 if (!success)
                 {
                     // The host already exists on the array at this point. Throwing here leaves
                     // that new host behind without an initiator.
-                    throw new CStorageException("Add iscsi initiator to the host failed", new object[0]);
+                    throw new CStorageException("Add iscsi initiator to the host failed");
                 }
-                iScsiHost.ID = ((object)jo["data"]["ID"]).ToString();
-                iScsiHost.Name = ((object)jo["data"]["NAME"]).ToString();
+                iScsiHost.ID = jo["data"]["ID"].ToString();
+                iScsiHost.Name = jo["data"]["NAME"].ToString();
                 // Get Eth Ports
                 List<HwEthPort> ethPorts = SingletonContainer.Instance().getSingleton<ISCSIService>(this._logger).GetEthPorts(_client, _hostName, _port);
                 List<string> ips = new List<string>();
@@ -515,7 +515,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             }
             else
             {
-                this._logger.Error("Galvorio_log: Create iScsi host failed with error code : " + ((object)jo["error"]["code"]) + " error message : " + ((object)jo["error"]["description"]), new object[0]);
+                this._logger.Error("Galvorio_log: Create iScsi host failed with error code : " + jo["error"]["code"] + " error message : " + jo["error"]["description"]);
             }
         }
 
@@ -547,18 +547,18 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
             if (!"".Equals(vstoreId) && !"0".Equals(vstoreId))
             {
-                sRequest = string.Format("{0}?vstoreId={1}", (object)sRequest, (object)vstoreId);
+                sRequest = string.Format("{0}?vstoreId={1}", sRequest, vstoreId);
             }
             string mes = _client.SendRequest(sRequest, null, "DELETE");
             JObject jo = JsonConvert.DeserializeObject<JObject>(mes);
-            int errorCode = Convert.ToInt32(((object)jo["error"]["code"]).ToString());
+            int errorCode = Convert.ToInt32(jo["error"]["code"].ToString());
             if (errorCode == 0)
             {
-                this._logger.Message(EStoragePluginLogLevels.slInfo, "Galvorio_log: The host is removed.", new object[0]);
+                this._logger.Message(EStoragePluginLogLevels.slInfo, "Galvorio_log: The host is removed.");
             }
             else {
                 result = false;
-                this._logger.Error("Galvorio_log: Remove the host with error code : " + ((object)jo["error"]["code"]) + " error message : " + ((object)jo["error"]["description"]), new object[0]);
+                this._logger.Error("Galvorio_log: Remove the host with error code : " + jo["error"]["code"] + " error message : " + jo["error"]["description"]);
             }
             return result;
         }
@@ -582,20 +582,20 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
                 if (!"".Equals(vstoreId) && !"0".Equals(vstoreId))
                 {
-                    sRequest = string.Format("{0}&vstoreId={1}", (object)sRequest, (object)vstoreId);
+                    sRequest = string.Format("{0}&vstoreId={1}", sRequest, vstoreId);
                 }
-                string mes = _client.SendRequest(sRequest, (string)null, "GET");
+                string mes = _client.SendRequest(sRequest, null, "GET");
                 JObject jo = JsonConvert.DeserializeObject<JObject>(mes);
-                int errorCode = Convert.ToInt32(((object)jo["error"]["code"]).ToString());
+                int errorCode = Convert.ToInt32(jo["error"]["code"].ToString());
                 if (errorCode == 0 && jo["data"] != null)//success
                 {
-                    int arrLength = ((IEnumerable<JToken>)jo["data"]).ToArray<JToken>().Length;
-                    this._logger.Message(EStoragePluginLogLevels.slInfo, "Galvorio_log: Current query result size of host group list : " + arrLength.ToString(), new object[0]);
+                    int arrLength = jo["data"].ToArray().Length;
+                    this._logger.Message(EStoragePluginLogLevels.slInfo, "Galvorio_log: Current query result size of host group list : " + arrLength.ToString());
                     if (arrLength > 0 && arrLength <= 100)
                     {
                         for (int i = 0; i < arrLength; ++i)
                         {
-                            HwHostGroup h = new HwHostGroup(((object)jo["data"][i]["NAME"]).ToString(), ((object)jo["data"][i]["ID"]).ToString());
+                            HwHostGroup h = new HwHostGroup(jo["data"][i]["NAME"].ToString(), jo["data"][i]["ID"].ToString());
                             result.Add(h);
                         }
                         if (arrLength == 100)
@@ -615,7 +615,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 else {
                     if (errorCode != 0)//error
                     {
-                        this._logger.Error("Galvorio_log: Get all host groups failed with error code : " + ((object)jo["error"]["code"]) + " error message : " + ((object)jo["error"]["description"]), new object[0]);
+                        this._logger.Error("Galvorio_log: Get all host groups failed with error code : " + jo["error"]["code"] + " error message : " + jo["error"]["description"]);
                     }
                     break;
                 }
@@ -639,22 +639,22 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             StringBuilder parme = new StringBuilder("{\"NAME\":\"");
             parme.Append(name);
             parme.Append("\",\"DESCRIPTION\":\"\"}");
-            string sRequest = string.Format(@"https://{0}:{1}/deviceManager/rest/{2}/hostgroup", (object)_hostName, (object)_port, (object)_client.tokenSnForDevices[_hostName]["deviceId"]);
+            string sRequest = string.Format(@"https://{0}:{1}/deviceManager/rest/{2}/hostgroup", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"]);
             string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
             if (!"".Equals(vstoreId) && !"0".Equals(vstoreId))
             {
-                sRequest = string.Format("{0}?vstoreId={1}", (object)sRequest, (object)vstoreId);
+                sRequest = string.Format("{0}?vstoreId={1}", sRequest, vstoreId);
             }
             string mes = _client.SendRequest(sRequest, parme.ToString(), "POST");
             JObject jo = JsonConvert.DeserializeObject<JObject>(mes);
-            int errorCode = Convert.ToInt32(((object)jo["error"]["code"]).ToString());
+            int errorCode = Convert.ToInt32(jo["error"]["code"].ToString());
             if (errorCode == 0)
             {
-                hostGroup = new HwHostGroup(((object)jo["data"]["NAME"]).ToString(), ((object)jo["data"]["ID"]).ToString());
+                hostGroup = new HwHostGroup(jo["data"]["NAME"].ToString(), jo["data"]["ID"].ToString());
             }
             else
             {
-                this._logger.Error("Galvorio_log: Create host group failed with error code : " + ((object)jo["error"]["code"]) + " error message : " + ((object)jo["error"]["description"]), new object[0]);
+                this._logger.Error("Galvorio_log: Create host group failed with error code : " + jo["error"]["code"] + " error message : " + jo["error"]["description"]);
             }
             // Returns null on failure. The error is logged instead of thrown.
             return hostGroup;
@@ -677,21 +677,21 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             // ASSOCIATEOBJTYPE 21 marks the associated object as a host, the same value the
             // removal call uses.
             parme.Append("\", \"ASSOCIATEOBJID\":\"" + hostId + "\",\"ASSOCIATEOBJTYPE\":21}");
-            string sRequest = string.Format(@"https://{0}:{1}/deviceManager/rest/{2}/hostgroup/associate", (object)_hostName, (object)_port, (object)_client.tokenSnForDevices[_hostName]["deviceId"]);
+            string sRequest = string.Format(@"https://{0}:{1}/deviceManager/rest/{2}/hostgroup/associate", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"]);
             string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
             if (!"".Equals(vstoreId) && !"0".Equals(vstoreId))
             {
-                sRequest = string.Format("{0}?vstoreId={1}", (object)sRequest, (object)vstoreId);
+                sRequest = string.Format("{0}?vstoreId={1}", sRequest, vstoreId);
             }
             string mes = _client.SendRequest(sRequest, parme.ToString(), "POST");
             JObject jo = JsonConvert.DeserializeObject<JObject>(mes);
-            int errorCode = Convert.ToInt32(((object)jo["error"]["code"]).ToString());
+            int errorCode = Convert.ToInt32(jo["error"]["code"].ToString());
             if (errorCode == 0)//success
             {
                 result = true;
             }
             else {
-                this._logger.Error("Galvorio_log: Create host group associate failed with error code : " + ((object)jo["error"]["code"]) + " error message : " + ((object)jo["error"]["description"]), new object[0]);
+                this._logger.Error("Galvorio_log: Create host group associate failed with error code : " + jo["error"]["code"] + " error message : " + jo["error"]["description"]);
             }
             return result;
         }
@@ -718,18 +718,18 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
             if (!"".Equals(vstoreId) && !"0".Equals(vstoreId))
             {
-                sRequest = string.Format("{0}&vstoreId={1}", (object)sRequest, (object)vstoreId);
+                sRequest = string.Format("{0}&vstoreId={1}", sRequest, vstoreId);
             }
             string mes = _client.SendRequest(sRequest, null, "DELETE");
             JObject jo = JsonConvert.DeserializeObject<JObject>(mes);
-            int errorCode = Convert.ToInt32(((object)jo["error"]["code"]).ToString());
+            int errorCode = Convert.ToInt32(jo["error"]["code"].ToString());
             if (errorCode == 0)
             {
                 result = true;
-                this._logger.Message(EStoragePluginLogLevels.slInfo, "Galvorio_log: The host group associate is removed.", new object[0]);
+                this._logger.Message(EStoragePluginLogLevels.slInfo, "Galvorio_log: The host group associate is removed.");
             }
             else {
-                this._logger.Error("Galvorio_log: Remove the host group associate with error code : " + ((object)jo["error"]["code"]) + " error message : " + ((object)jo["error"]["description"]), new object[0]);
+                this._logger.Error("Galvorio_log: Remove the host group associate with error code : " + jo["error"]["code"] + " error message : " + jo["error"]["description"]);
             }
             return result;
         }
@@ -765,18 +765,18 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
             if (!"".Equals(vstoreId) && !"0".Equals(vstoreId))
             {
-                sRequest = string.Format("{0}?vstoreId={1}", (object)sRequest, (object)vstoreId);
+                sRequest = string.Format("{0}?vstoreId={1}", sRequest, vstoreId);
             }
             string mes = _client.SendRequest(sRequest, null, "DELETE");
             JObject jo = JsonConvert.DeserializeObject<JObject>(mes);
-            int errorCode = Convert.ToInt32(((object)jo["error"]["code"]).ToString());
+            int errorCode = Convert.ToInt32(jo["error"]["code"].ToString());
             if (errorCode == 0)
             {
-                this._logger.Message(EStoragePluginLogLevels.slInfo, "Galvorio_log: The HostGroup (ID : " + hostGroupId + " ) is deleted.", new object[0]);
+                this._logger.Message(EStoragePluginLogLevels.slInfo, "Galvorio_log: The HostGroup (ID : " + hostGroupId + " ) is deleted.");
             }
             else {
                 result = false;
-                this._logger.Error("Galvorio_log: Delete HostGroup (ID : " + hostGroupId + " ) with error code : " + ((object)jo["error"]["code"]) + " error message : " + ((object)jo["error"]["description"]), new object[0]);
+                this._logger.Error("Galvorio_log: Delete HostGroup (ID : " + hostGroupId + " ) with error code : " + jo["error"]["code"] + " error message : " + jo["error"]["description"]);
             }
             return result;
         }

@@ -827,7 +827,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 bool isCylenoLunGroup = false;
                 for (int loop = 0; loop < resultSize; loop++)
                 {
-                    if (((JObject)postInfo["data"][loop])["NAME"].ToString().StartsWith("HwCylenoLunGroup_"))
+                    if (postInfo["data"][loop]["NAME"].ToString().StartsWith("HwCylenoLunGroup_"))
                     {
                         hwLunGroup = new HwLunGroup();
                         hwLunGroup.Name = (postInfo["data"][loop]["NAME"]).ToString();
