@@ -59,9 +59,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio
         /// </summary>
         public String GetStorageName()
         {
-            String name = "";
-            name = SingletonContainer.Instance().getSingleton<HostService>(_logger).GetStorageName(this._client, _hostName, _port);
-            return name;
+            return SingletonContainer.Instance().getSingleton<HostService>(_logger).GetStorageName(this._client, _hostName, _port);
         }
 
         /// <summary>
@@ -76,8 +74,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio
             //Check if support iSCSI
             try
             {
-                int iscsiInitCount = 0;
-                iscsiInitCount = SingletonContainer.Instance().getSingleton<ISCSIService>(_logger).GetIScsiInitCount(this._client, _hostName, _port);
+                int iscsiInitCount = SingletonContainer.Instance().getSingleton<ISCSIService>(_logger).GetIScsiInitCount(this._client, _hostName, _port);
                 if (iscsiInitCount > 0) {
                     protocols |= EStorageProtocols.ISCSI;
                 }
@@ -96,8 +93,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio
             //Check if support FC
             try
             {
-                int fcCount = 0;
-                fcCount = SingletonContainer.Instance().getSingleton<FibreChannelService>(_logger).GetFcInitCount(this._client, _hostName, _port);
+                int fcCount = SingletonContainer.Instance().getSingleton<FibreChannelService>(_logger).GetFcInitCount(this._client, _hostName, _port);
                 if (fcCount > 0) {
                     protocols |= EStorageProtocols.FibreChannel;
                 }
@@ -205,9 +201,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio
         /// <param name="volumeId">Storage volume identifier.</param>
         public IStorageVolume GetVolume(String volumeId)
         {
-            IStorageVolume volume = null;
-            volume = SingletonContainer.Instance().getSingleton<VolumeService>(_logger).getVolumeByVolumeId(this._client, _hostName, _port, volumeId);
-            return volume;
+            return SingletonContainer.Instance().getSingleton<VolumeService>(_logger).getVolumeByVolumeId(this._client, _hostName, _port, volumeId);
         }
 
 
@@ -315,8 +309,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio
             List<IStorageSnapshot> snapshots = new List<IStorageSnapshot>();
             if (volumeId.StartsWith("lun_"))
             {
-                List<IStorageSnapshot> snapshotList = new List<IStorageSnapshot>();
-                snapshotList = SingletonContainer.Instance().getSingleton<SnapshotService>(_logger).GetLunSnapshotsList(this._client, _hostName, _port, volumeId.Replace("lun_","")).
+                List<IStorageSnapshot> snapshotList = SingletonContainer.Instance().getSingleton<SnapshotService>(_logger).GetLunSnapshotsList(this._client, _hostName, _port, volumeId.Replace("lun_","")).
                     ConvertAll(input => (IStorageSnapshot)input).Where(s => !s.Name.StartsWith("HwCylenoBackup")).ToList();
                 CollectionUtil.FilterSnapshotListByName(snapshotList, _logger);
                 if (snapshotList.Count > 0)
@@ -331,8 +324,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio
             }
             else if (volumeId.StartsWith("nfs_"))
             {
-                List<IStorageSnapshot> snapshotList = new List<IStorageSnapshot>();
-                snapshotList = SingletonContainer.Instance().getSingleton<SnapshotService>(_logger).getNfsSnapshotsListByFsId(this._client, _hostName, _port, volumeId.Replace("nfs_", "")).
+                List<IStorageSnapshot> snapshotList = SingletonContainer.Instance().getSingleton<SnapshotService>(_logger).getNfsSnapshotsListByFsId(this._client, _hostName, _port, volumeId.Replace("nfs_", "")).
                     ConvertAll(input => (IStorageSnapshot)input).Where(s => !s.Name.StartsWith("HwCylenoBackup")).ToList();
                 CollectionUtil.FilterSnapshotListByName(snapshotList, _logger);
                 if (snapshotList.Count > 0)

@@ -140,7 +140,6 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Internal
         /// <returns></returns>
         public String SendRequest(String url, String postData, String requestType)
         {
-            String html = null;
             _logger.Message(EStoragePluginLogLevels.DebugAlways, String.Format("Galvorio_log: Request url is : {0} post Data is : {1} requestType : {2}", url, postData, requestType));
 
             //存储设备保活检查
@@ -151,7 +150,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Internal
                 tokenSnForDevices[_hostName] = Login(authURL, _credentials);
             }
 
-            html = DoSendRequest(url, postData, requestType);
+            String html = DoSendRequest(url, postData, requestType);
             JObject objJson = JsonConvert.DeserializeObject<JObject>(html);
             int errorCode = Convert.ToInt32(objJson["error"]["code"].ToString());
             // After a relogin the failed request is not resent, so the caller gets the error body
@@ -177,13 +176,11 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Internal
         /// <returns></returns>
         public String LogoutSendRequest(String url, String postData, String requestType)
         {
-            String html = null;
             _logger.Message(EStoragePluginLogLevels.DebugAlways, String.Format("Galvorio_log: Request url is : {0} post Data is : {1} requestType : {2}", url, postData, requestType));
             // Reading the cookie at index 0 throws if the stored collection is empty.
             _logger.Message(EStoragePluginLogLevels.DebugAlways, "Galvorio_log: Logout iBaseToken, deviceId and session: "
                 + tokenSnForDevices[_hostName]["deviceId"].ToString() + " " + cookiesForDevice[_hostName][0].Name + " ");
-            html = DoSendRequest(url, postData, requestType);
-            return html;
+            return DoSendRequest(url, postData, requestType);
         }
 
 
@@ -243,7 +240,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Internal
         {
             // Login sends neither cookies nor token, so an expired session cannot affect the new
             // login.
-            HttpWebResponse resp = HttpWebUtil.CreatePostHttpResponse(url, postData, null, null, System.Text.Encoding.UTF8, null, null, requestType); ;
+            HttpWebResponse resp = HttpWebUtil.CreatePostHttpResponse(url, postData, null, null, System.Text.Encoding.UTF8, null, null, requestType);
             // 记录cookie
             if (!cookiesForDevice.ContainsKey(_hostName))
             {

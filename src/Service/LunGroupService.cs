@@ -911,8 +911,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
         /// </summary>
         public string getIscsiHostIdByIqn(CGalvorioRESTClient _client,string _hostName, int _port, HwISCSIHost myHost)
         {
-            string hostId = "";
-            hostId = SingletonContainer.Instance().getSingleton<HostService>(_logger).getHostIdByIScsiIQN(_client, _hostName, _port, myHost.IQN);
+            string hostId = SingletonContainer.Instance().getSingleton<HostService>(_logger).getHostIdByIScsiIQN(_client, _hostName, _port, myHost.IQN);
             if (hostId.Equals(""))
             {
                 SingletonContainer.Instance().getSingleton<HostService>(_logger).createIScsiHostByIqn(_client, _hostName, _port, myHost);

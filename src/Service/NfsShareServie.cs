@@ -180,10 +180,9 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                             var name = obj["data"][i]["NAME"].ToString().Replace("/", "");
                             var id = obj["data"][i]["ID"].ToString();
                             var path =  obj["data"][i]["NAME"].ToString();
-                            var exports =   hwNfsExport == null? null : hwNfsExport;
                             var fsid = obj["data"][i]["FSID"].ToString();
                             
-                            HwNFSShare hwNfsShare = new HwNFSShare(name,id,path, exports, fsid);
+                            HwNFSShare hwNfsShare = new HwNFSShare(name,id,path, hwNfsExport, fsid);
                             result.Add(hwNfsShare);
                         }
                         if (resultCount != 100)
@@ -543,13 +542,11 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
         /// <param name="snapId">id of Galvorio_ snapshot</param>
         public List<HwNFSShare> getAllSharesBySnapId(CGalvorioRESTClient _client, string _hostName, int _port, string snapId)
         {
-            List<HwNFSShare> result = new List<HwNFSShare>();
             // The snapshot's VolumeId is taken as a file system id, with or without "nfs_". A null
             // snapshot throws a NullReferenceException on the next line.
             HwNfsSnapshot snapshot = Factory.SingletonContainer.Instance().getSingleton<NfsFsService>(_logger).GetNfsSnapshotBySnapId(_client, _hostName, _port, snapId);
             // No export is attached, so the shares returned have null Exports.
-            result = GetNfsShareListByFs(_client, _hostName, _port, snapshot.VolumeId, null);
-            return result;
+            return GetNfsShareListByFs(_client, _hostName, _port, snapshot.VolumeId, null);
         }
     }
 }

@@ -7,14 +7,11 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Utils
         // Convert time to seconds
         public static double ConvertDateTimeToDouble(DateTime dateTime)
         {
-            double intResult = 0;
             // This DateTime has Kind Unspecified, so no time-zone conversion happens. The input's
             // own clock, local or UTC, decides the result.
             DateTime unixStartTime = new DateTime(1970, 1, 1);
 
-            intResult = (dateTime - unixStartTime).TotalSeconds;
-
-            return intResult;
+            return (dateTime - unixStartTime).TotalSeconds;
         }
         /// <summary>
         /// Treats the value as seconds since 1970-01-01, so 86400 gives 1970-01-02 00:00.
@@ -22,8 +19,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Utils
         public static DateTime ConvertDoubleToDateTime(double utc)
         {
             DateTime unixStartTime = new DateTime(1970, 1, 1);
-            unixStartTime = unixStartTime.AddSeconds(utc);
-            return unixStartTime;
+            return unixStartTime.AddSeconds(utc);
         }
 
     }
