@@ -69,7 +69,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 // Page index selects range=[index*100-(index+1)*100]: [0-100], then [100-200], and
                 // so on.
                 string getLunsUrl = string.Format("https://{0}:{1}/deviceManager/rest/{2}/lun/associate?ASSOCIATEOBJTYPE=21&ASSOCIATEOBJID={3}&ASSOCIATEMETADATA={4}&range=[{5}-{6}]",
-                _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], hostId, portPostion.ToString(), index * 100, (index + 1) * 100);
+                _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], hostId, portPostion.ToString(), index * HwConstants.PAGE_STEP, (index + 1) * HwConstants.PAGE_STEP);
                 string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
                 // An empty vstoreId adds no parameter. Unlike the initiator queries, "0" is still
                 // sent here.
@@ -85,7 +85,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 {
                     int luncount = getLunJsonResult["data"].ToArray().Length;
                     _logger.Message(EStoragePluginLogLevels.TraceLevel, "Galvorio_log: Current query result size of NFS share list : " + luncount.ToString());
-                    if (luncount > 0 && luncount <= 100)
+                    if (luncount > 0 && luncount <= HwConstants.PAGE_STEP)
                     {
                         for (int index1 = 0; index1 < luncount; index1++)
                         {
@@ -99,7 +99,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                         }
                         // A full page of 100 means more may follow. A shorter page ends the
                         // paging.
-                        if (luncount != 100)
+                        if (luncount != HwConstants.PAGE_STEP)
                         {
                             break;
                         }
@@ -251,12 +251,12 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 if (hostId != null)
                 {
                     getFcUrl = string.Format("https://{0}:{1}/deviceManager/rest/{2}/fc_initiator?PARENTID={3}&range=[{4}-{5}]",
-                 _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], hostId, index * 100, (index + 1) * 100);
+                 _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], hostId, index * HwConstants.PAGE_STEP, (index + 1) * HwConstants.PAGE_STEP);
                 }
                 else
                 {
                     getFcUrl = string.Format("https://{0}:{1}/deviceManager/rest/{2}/fc_initiator?range=[{3}-{4}]",
-                 _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], index * 100, (index + 1) * 100);
+                 _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], index * HwConstants.PAGE_STEP, (index + 1) * HwConstants.PAGE_STEP);
                 }
 
                 string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
@@ -273,7 +273,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 {
                     int fccount = getFcJsonResult["data"].ToArray().Length;
                     _logger.Message(EStoragePluginLogLevels.TraceLevel, "Galvorio_log: Current query result size of FC initiator list : " + fccount.ToString());
-                    if (fccount > 0 && fccount <= 100)
+                    if (fccount > 0 && fccount <= HwConstants.PAGE_STEP)
                     {
                         for (int indexFc = 0; indexFc < fccount; indexFc++)
                         {
@@ -286,7 +286,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                         }
                         // Stops on a short page. A result count that is an exact multiple of 100
                         // costs one extra empty request.
-                        if (fccount != 100)
+                        if (fccount != HwConstants.PAGE_STEP)
                         {
                             break;
                         }

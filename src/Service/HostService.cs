@@ -8,6 +8,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
     using Internal;
     using Model;
     using Model.Enum;
+    using Utils;
     using Interaction;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
@@ -124,7 +125,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             {
                 string sRequest = string.Format(@"https://{0}:{1}/deviceManager/rest/{2}/host?range=[{3}-{4}]", new object[]
                 {
-                  _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], currentPage * 100, (currentPage + 1) * 100
+                  _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], currentPage * HwConstants.PAGE_STEP, (currentPage + 1) * HwConstants.PAGE_STEP
                 });
                 string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
                 // A vstoreId of "" or "0" means no vstore scope, and the parameter is left off. It
@@ -142,7 +143,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                     this._logger.Message(EStoragePluginLogLevels.slInfo, "Galvorio_log: Current query result size of host list : " + arrLength.ToString());
                     // A page larger than 100 is treated like an empty one and ends the loop, and
                     // the entries on that page are dropped.
-                    if (arrLength > 0 && arrLength <= 100)
+                    if (arrLength > 0 && arrLength <= HwConstants.PAGE_STEP)
                     {
                         for (int i = 0; i < arrLength; ++i)
                         {
@@ -150,7 +151,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                                 jo["data"][i]["ID"].ToString());
                             result.Add(h);
                         }
-                        if (arrLength == 100)
+                        if (arrLength == HwConstants.PAGE_STEP)
                         {
                             continue;
                         }
@@ -235,7 +236,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             {
                 string sRequest = string.Format(@"https://{0}:{1}/deviceManager/rest/{2}/hostgroup/associate?range=[{3}-{4}]&ASSOCIATEOBJTYPE={5}&ASSOCIATEOBJID={6}", new object[]
                 {
-                  _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"],curentPage * 100, (curentPage + 1) * 100, associateType, associateId
+                  _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"],curentPage * HwConstants.PAGE_STEP, (curentPage + 1) * HwConstants.PAGE_STEP, associateType, associateId
                 });
                 string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
                 if (!"".Equals(vstoreId) && !"0".Equals(vstoreId))
@@ -249,14 +250,14 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 {
                     int arrLength = jo["data"].ToArray().Length;
                     this._logger.Message(EStoragePluginLogLevels.slInfo, "Galvorio_log: Current query result size of host group list : " + arrLength.ToString());
-                    if (arrLength > 0 && arrLength <= 100)
+                    if (arrLength > 0 && arrLength <= HwConstants.PAGE_STEP)
                     {
                         for (int i = 0; i < arrLength; ++i)
                         {
                             HwHostGroup h = new HwHostGroup(jo["data"][i]["NAME"].ToString(), jo["data"][i]["ID"].ToString());
                             result.Add(h);
                         }
-                        if (arrLength == 100)
+                        if (arrLength == HwConstants.PAGE_STEP)
                         {
                             continue;
                         }
@@ -305,7 +306,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 // removed, not just a leading one.
                 string sRequest = string.Format(@"https://{0}:{1}/deviceManager/rest/{2}/host/associate?range=[{3}-{4}]&ASSOCIATEOBJTYPE={5}&ASSOCIATEOBJID={6}", new object[]
                 {
-                  _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], curentPage * 100, (curentPage + 1) * 100, associateType, associateId.Replace("lun_snap_", "")
+                  _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], curentPage * HwConstants.PAGE_STEP, (curentPage + 1) * HwConstants.PAGE_STEP, associateType, associateId.Replace("lun_snap_", "")
                 });
                 string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
                 if (!"".Equals(vstoreId) && !"0".Equals(vstoreId))
@@ -319,14 +320,14 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 {
                     int arrLength = jo["data"].ToArray().Length;
                     this._logger.Message(EStoragePluginLogLevels.slInfo, "Galvorio_log: Current query result size of host list : " + arrLength.ToString());
-                    if (arrLength > 0 && arrLength <= 100)
+                    if (arrLength > 0 && arrLength <= HwConstants.PAGE_STEP)
                     {
                         for (int i = 0; i < arrLength; ++i)
                         {
                             HwHost h = new HwHost(jo["data"][i]["NAME"].ToString(), jo["data"][i]["ID"].ToString());
                             result.Add(h);
                         }
-                        if (arrLength == 100)
+                        if (arrLength == HwConstants.PAGE_STEP)
                         {
                             continue;
                         }
@@ -577,7 +578,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             {
                 string sRequest = string.Format(@"https://{0}:{1}/deviceManager/rest/{2}/hostgroup?range=[{3}-{4}]", new object[]
                 {
-                  _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"],curentPage * 100, (curentPage + 1) * 100
+                  _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"],curentPage * HwConstants.PAGE_STEP, (curentPage + 1) * HwConstants.PAGE_STEP
                 });
                 string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
                 if (!"".Equals(vstoreId) && !"0".Equals(vstoreId))
@@ -591,14 +592,14 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 {
                     int arrLength = jo["data"].ToArray().Length;
                     this._logger.Message(EStoragePluginLogLevels.slInfo, "Galvorio_log: Current query result size of host group list : " + arrLength.ToString());
-                    if (arrLength > 0 && arrLength <= 100)
+                    if (arrLength > 0 && arrLength <= HwConstants.PAGE_STEP)
                     {
                         for (int i = 0; i < arrLength; ++i)
                         {
                             HwHostGroup h = new HwHostGroup(jo["data"][i]["NAME"].ToString(), jo["data"][i]["ID"].ToString());
                             result.Add(h);
                         }
-                        if (arrLength == 100)
+                        if (arrLength == HwConstants.PAGE_STEP)
                         {
                             continue;
                         }
@@ -746,7 +747,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
         {
             bool result = true;
             // find hosts in this host group
-            List<HwHost> hwhosts = associateQueryHost(_client, _hostName, _port, "14", hostGroupId);
+            List<HwHost> hwhosts = associateQueryHost(_client, _hostName, _port, HwConstants.REST_TYPE_HOST_GROUP, hostGroupId);
             foreach (HwHost h in hwhosts)
             { 
                 bool isSuccess = removeHostGroupAssociate(_client, _hostName, _port, h.ID, hostGroupId);

@@ -8,6 +8,7 @@ using Cyleno.Backup.PublicStoragePlugin.Galvorio.Internal;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using Cyleno.Backup.PublicStoragePlugin.Galvorio.Model;
+using Cyleno.Backup.PublicStoragePlugin.Galvorio.Utils;
 using System.Xml.Serialization;
 using System.Web;
 using System.Text.RegularExpressions;
@@ -56,11 +57,11 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 {
                     // Every URL is built from the deviceId stored for this host in the client's
                     // token table, so the host must have been logged in first.
-                    url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/iscsi_initiator?PARENTID={3}&range=[{4}-{5}]", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], hostId, i * 100, (i + 1) * 100);
+                    url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/iscsi_initiator?PARENTID={3}&range=[{4}-{5}]", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], hostId, i * HwConstants.PAGE_STEP, (i + 1) * HwConstants.PAGE_STEP);
                 }
                 else
                 {
-                    url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/iscsi_initiator?range=[{3}-{4}]", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], i * 100, (i + 1) * 100);
+                    url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/iscsi_initiator?range=[{3}-{4}]", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], i * HwConstants.PAGE_STEP, (i + 1) * HwConstants.PAGE_STEP);
                 }
 
                 string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
@@ -82,7 +83,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                     _logger.Message(EStoragePluginLogLevels.Debug, "Galvorio_log: Current query result size of iSCSI list size : " + len.ToString());
                     // An empty page, or one with more than 100 entries, ends paging without
                     // reading anything. Entries gathered from earlier pages are still returned.
-                    if (len > 0 && len <= 100)
+                    if (len > 0 && len <= HwConstants.PAGE_STEP)
                     {
                         for (int k = 0; k < len; k++)
                         {
@@ -100,7 +101,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                         // page is requested. A shorter page means the list is complete. If the
                         // total is an exact multiple of 100, one more request is made, and it
                         // returns an empty or missing data array, which ends the loop.
-                        if (len == 100)
+                        if (len == HwConstants.PAGE_STEP)
                             continue;
                         else
                             break;
@@ -367,14 +368,14 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             for (int i = 0; ; i++)
             {
                 string url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/BOND_PORT?range=[{3}-{4}]"
-                    , _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], i * 100, (i + 1) * 100);
+                    , _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], i * HwConstants.PAGE_STEP, (i + 1) * HwConstants.PAGE_STEP);
                 var response = _client.SendRequest(url, null, "GET");
                 dynamic deserializedObject = JsonConvert.DeserializeObject(response);
                 int resCode = Convert.ToInt32(deserializedObject["error"]["code"].ToString());
                 if (resCode == 0 && deserializedObject["data"] != null)
                 {
                     int len = ((JArray)deserializedObject["data"]).ToArray().Length;
-                    if (len > 0 && len <= 100)
+                    if (len > 0 && len <= HwConstants.PAGE_STEP)
                     {
                         for (int k = 0; k < len; k++)
                         {
@@ -388,7 +389,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                                 return ipv4;
                             }      
                         }
-                        if (len == 100)
+                        if (len == HwConstants.PAGE_STEP)
                             continue;
                         else
                             break;
@@ -421,14 +422,14 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             for (int i = 0; ; i++)
             {
                 string url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/BOND_PORT?range=[{3}-{4}]"
-                    , _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], i * 100, (i + 1) * 100);
+                    , _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], i * HwConstants.PAGE_STEP, (i + 1) * HwConstants.PAGE_STEP);
                 var response = _client.SendRequest(url, null, "GET");
                 dynamic deserializedObject = JsonConvert.DeserializeObject(response);
                 int resCode = Convert.ToInt32(deserializedObject["error"]["code"].ToString());
                 if (resCode == 0 && deserializedObject["data"] != null)
                 {
                     int len = ((JArray)deserializedObject["data"]).ToArray().Length;
-                    if (len > 0 && len <= 100)
+                    if (len > 0 && len <= HwConstants.PAGE_STEP)
                     {
                         for (int k = 0; k < len; k++)
                         {
@@ -439,7 +440,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                                 return portID;
                             }
                         }
-                        if (len == 100)
+                        if (len == HwConstants.PAGE_STEP)
                             continue;
                         else
                             break;

@@ -3,6 +3,7 @@ using Newtonsoft.Json.Linq;
 using Cyleno.Backup.PublicStoragePlugin.Galvorio.Factory;
 using Cyleno.Backup.PublicStoragePlugin.Galvorio.Internal;
 using Cyleno.Backup.PublicStoragePlugin.Galvorio.Model;
+using Cyleno.Backup.PublicStoragePlugin.Galvorio.Utils;
 using Cyleno.Backup.PublicStoragePlugin.Interaction;
 using System;
 using System.Collections.Generic;
@@ -39,7 +40,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 // Pages of 100 are asked for with a "range=[start-end]" query. For example, times
                 // = 2 asks for [200-300]. The loop relies on the array returning at most 100
                 // entries per page.
-                string urlRes = string.Format("https://{0}:{1}/deviceManager/rest/{2}/lungroup?range=[{3}-{4}]", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], times * 100, (times + 1) * 100);
+                string urlRes = string.Format("https://{0}:{1}/deviceManager/rest/{2}/lungroup?range=[{3}-{4}]", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], times * HwConstants.PAGE_STEP, (times + 1) * HwConstants.PAGE_STEP);
                 string postResInfo = _client.SendRequest(urlRes, null, "GET");
                 JObject postInfo = JsonConvert.DeserializeObject<JObject>(postResInfo);
 
@@ -50,7 +51,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                     _logger.Message(EStoragePluginLogLevels.Normal, "Galvorio_log: Current query result size of lun group list : " + resultSize);
                     // A page of zero entries, or of more than 100, ends paging without adding
                     // anything from it.
-                    if (resultSize > 0 && resultSize <= 100)
+                    if (resultSize > 0 && resultSize <= HwConstants.PAGE_STEP)
                     {
                         for (int index = 0; index < resultSize; index++)
                         {
@@ -59,7 +60,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                         }
                         // Only a full page of exactly 100 means more entries may follow. Any
                         // shorter page is the last one.
-                        if (resultSize != 100) { break; }
+                        if (resultSize != HwConstants.PAGE_STEP) { break; }
                     }
                     else
                     {
@@ -241,7 +242,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
 
         //方便复用
         private bool isSnapshotMappedToHost(CGalvorioRESTClient _client,string _hostName, int _port,string snapshotId,string hostId) {
-            List<HwHost> hostList = SingletonContainer.Instance().getSingleton<HostService>(_logger).associateQueryHost(_client, _hostName, _port, "27", snapshotId);
+            List<HwHost> hostList = SingletonContainer.Instance().getSingleton<HostService>(_logger).associateQueryHost(_client, _hostName, _port, HwConstants.REST_TYPE_SNAPSHOT, snapshotId);
             List<string> hostIdlist = hostList.Select(v => v.ID).ToList();
             return hostIdlist.Contains(hostId);
         }
@@ -350,7 +351,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                             // The new id is written to the array for this snapshot (type 27)
                             // within the mapping view. A refusal aborts the export, so the host
                             // never receives a LUN number the array did not apply.
-                            bool isOk = SingletonContainer.Instance().getSingleton<MappingViewService>(_logger).modifyHostLunId(_client, _hostName, _port, lunGroupTuple.Item3.ID, snapshotId, resultId, "27");
+                            bool isOk = SingletonContainer.Instance().getSingleton<MappingViewService>(_logger).modifyHostLunId(_client, _hostName, _port, lunGroupTuple.Item3.ID, snapshotId, resultId, HwConstants.REST_TYPE_SNAPSHOT);
                             if (!isOk)
                                 throw new CStorageException("Modify host lun id failed for snapshot : " + snapshotId + " lun id : " + lunId);
                         }
@@ -415,7 +416,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                         resultId++;
                     }
                     hwLunCopyList[0].HostLunId = resultId.ToString() ?? "";
-                    bool isOk = SingletonContainer.Instance().getSingleton<MappingViewService>(_logger).modifyHostLunId(_client, _hostName, _port, lunGroupTuple.Item3.ID, snapshotId, resultId, "27");
+                    bool isOk = SingletonContainer.Instance().getSingleton<MappingViewService>(_logger).modifyHostLunId(_client, _hostName, _port, lunGroupTuple.Item3.ID, snapshotId, resultId, HwConstants.REST_TYPE_SNAPSHOT);
                     if (!isOk)
                         throw new CStorageException("Modify host lun id failed for snapshot : " + snapshotId + " lun id : " + lunId);
                 }
@@ -622,8 +623,8 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             {
                 return;
             }
-            List<HwLun> lunList = SingletonContainer.Instance().getSingleton<LunService>(_logger).associateQueryLun(_client, _hostName, _port, "256", CylenoHostGroupLunGroupMappingView.Item2.ID);
-            List<HwLunSnapshot> lunCopyList = SingletonContainer.Instance().getSingleton<SnapshotService>(_logger).associateQueryLunSnapshot(_client, _hostName, _port, "256", CylenoHostGroupLunGroupMappingView.Item2.ID, null);
+            List<HwLun> lunList = SingletonContainer.Instance().getSingleton<LunService>(_logger).associateQueryLun(_client, _hostName, _port, HwConstants.REST_TYPE_LUN_GROUP, CylenoHostGroupLunGroupMappingView.Item2.ID);
+            List<HwLunSnapshot> lunCopyList = SingletonContainer.Instance().getSingleton<SnapshotService>(_logger).associateQueryLunSnapshot(_client, _hostName, _port, HwConstants.REST_TYPE_LUN_GROUP, CylenoHostGroupLunGroupMappingView.Item2.ID, null);
 
             if (lunList.Count() < 1 && lunCopyList.Count() < 1)
             {
@@ -768,8 +769,8 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             {
                 return;
             }
-            List<HwLun> lunList = SingletonContainer.Instance().getSingleton<LunService>(_logger).associateQueryLun(_client, _hostName, _port, "256", CylenoHostGroupLunGroupMappingView.Item2.ID);
-            List<HwLunSnapshot> lunCopyList = SingletonContainer.Instance().getSingleton<SnapshotService>(_logger).associateQueryLunSnapshot(_client, _hostName, _port, "256", CylenoHostGroupLunGroupMappingView.Item2.ID, null);
+            List<HwLun> lunList = SingletonContainer.Instance().getSingleton<LunService>(_logger).associateQueryLun(_client, _hostName, _port, HwConstants.REST_TYPE_LUN_GROUP, CylenoHostGroupLunGroupMappingView.Item2.ID);
+            List<HwLunSnapshot> lunCopyList = SingletonContainer.Instance().getSingleton<SnapshotService>(_logger).associateQueryLunSnapshot(_client, _hostName, _port, HwConstants.REST_TYPE_LUN_GROUP, CylenoHostGroupLunGroupMappingView.Item2.ID, null);
 
             if (lunList.Count() < 1 && lunCopyList.Count() < 1)
             {
@@ -862,7 +863,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             int times = 0;
             while (true)
             {
-                string urlRes = string.Format("https://{0}:{1}/deviceManager/rest/{2}/lungroup/associate?range=[{3}-{4}]&ASSOCIATEOBJTYPE={5}&ASSOCIATEOBJID={6}", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], times * 100, (times + 1) * 100, assoiateType, assoiateId);
+                string urlRes = string.Format("https://{0}:{1}/deviceManager/rest/{2}/lungroup/associate?range=[{3}-{4}]&ASSOCIATEOBJTYPE={5}&ASSOCIATEOBJID={6}", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], times * HwConstants.PAGE_STEP, (times + 1) * HwConstants.PAGE_STEP, assoiateType, assoiateId);
                 string postResInfo = _client.SendRequest(urlRes, null, "GET");
                 JObject postInfo = JsonConvert.DeserializeObject<JObject>(postResInfo);
 
@@ -871,14 +872,14 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 {
                     int resultSize = postInfo["data"].ToArray().Length;
                     _logger.Message(EStoragePluginLogLevels.Normal, "Galvorio_log: Current query result size of lun group list : " + resultSize);
-                    if (resultSize > 0 && resultSize <= 100)
+                    if (resultSize > 0 && resultSize <= HwConstants.PAGE_STEP)
                     {
                         for (int index = 0; index < resultSize; index++)
                         {
                             HwLunGroup hwLunGroup = new HwLunGroup((postInfo["data"][index]["NAME"]).ToString(), (postInfo["data"][index]["ID"]).ToString());
                             lungroupList.Add(hwLunGroup);
                         }
-                        if (resultSize != 100) { break; }
+                        if (resultSize != HwConstants.PAGE_STEP) { break; }
                     }
                     else
                     {
@@ -970,7 +971,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             // associateQueryMappingView2131081606		HostGroupID = host[0].ID，hostgroup关联到的mappingview，主机组关联映射视图
             foreach (HwHostGroup hg in hosts)
             {
-                List<HwMappingView> mappingView = SingletonContainer.Instance().getSingleton<MappingViewService>(_logger).assoiateQueryMappingView(_client, _hostName, _port, "14", hg.ID);
+                List<HwMappingView> mappingView = SingletonContainer.Instance().getSingleton<MappingViewService>(_logger).assoiateQueryMappingView(_client, _hostName, _port, HwConstants.REST_TYPE_HOST_GROUP, hg.ID);
                 mps.AddRange(mappingView);
             }
             // 如果结果为空，则按照创建lungroup createLunGroup，创建映射视图createMappingView
@@ -981,9 +982,9 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 if (null != lungroup && null != mappingView)
                 {
                     //增加映射视图<->主机组
-                    bool b1 = SingletonContainer.Instance().getSingleton<MappingViewService>(_logger).createMappingViewAssociate(_client, _hostName, _port, "14", hosts[0].ID, mappingView.ID);
+                    bool b1 = SingletonContainer.Instance().getSingleton<MappingViewService>(_logger).createMappingViewAssociate(_client, _hostName, _port, HwConstants.REST_TYPE_HOST_GROUP, hosts[0].ID, mappingView.ID);
                     //增加映射视图<->iscsilungroup
-                    bool b2 = SingletonContainer.Instance().getSingleton<MappingViewService>(_logger).createMappingViewAssociate(_client, _hostName, _port, "256", lungroup.ID, mappingView.ID);
+                    bool b2 = SingletonContainer.Instance().getSingleton<MappingViewService>(_logger).createMappingViewAssociate(_client, _hostName, _port, HwConstants.REST_TYPE_LUN_GROUP, lungroup.ID, mappingView.ID);
                     lunGroupTuple = new Tuple<HwLunGroup, HwMappingView>(lungroup, mappingView);
                     if (b2 && b1)
                     {
@@ -1006,7 +1007,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 foreach (HwMappingView mpView in mps)
                 {
                     // 检索映射视图关联的lungroup associateQueryLungroup
-                    List<HwLunGroup> cylenoLunGroups = SingletonContainer.Instance().getSingleton<LunGroupService>(_logger).assoiateQueryLungroup(_client, _hostName, _port, "245", mpView.ID);
+                    List<HwLunGroup> cylenoLunGroups = SingletonContainer.Instance().getSingleton<LunGroupService>(_logger).assoiateQueryLungroup(_client, _hostName, _port, HwConstants.REST_TYPE_MAPPING_VIEW, mpView.ID);
                     if (cylenoLunGroups.Count != 0)
                     {
                         lunGroupTuple = new Tuple<HwLunGroup, HwMappingView>(cylenoLunGroups[0], mpView);
@@ -1015,7 +1016,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 }
                 //4-3 在用第一个mapping view创建iscsi lungroup，成功之后关联
                 HwLunGroup lungroup1 = createLunGroup(_client, _hostName, _port);
-                bool b3 = SingletonContainer.Instance().getSingleton<MappingViewService>(_logger).createMappingViewAssociate(_client, _hostName, _port, "256", lungroup1.ID, mps[0].ID);
+                bool b3 = SingletonContainer.Instance().getSingleton<MappingViewService>(_logger).createMappingViewAssociate(_client, _hostName, _port, HwConstants.REST_TYPE_LUN_GROUP, lungroup1.ID, mps[0].ID);
                 lunGroupTuple = new Tuple<HwLunGroup, HwMappingView>(lungroup1, mps[0]);
                 if (b3)
                 {
@@ -1053,7 +1054,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 List<HwMappingView> mps = new List<HwMappingView>();
                 foreach (HwHostGroup hg in hosts)
                 {
-                    List<HwMappingView> mappingView = SingletonContainer.Instance().getSingleton<MappingViewService>(_logger).assoiateQueryMappingView(_client, _hostName, _port, "14", hg.ID);
+                    List<HwMappingView> mappingView = SingletonContainer.Instance().getSingleton<MappingViewService>(_logger).assoiateQueryMappingView(_client, _hostName, _port, HwConstants.REST_TYPE_HOST_GROUP, hg.ID);
                     mps.AddRange(mappingView);
                 }
                 if (1 > mps.Count)
@@ -1066,7 +1067,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                     foreach (HwMappingView mpView in mps)
                     {
                         // 检索映射视图关联的lungroup associateQueryLungroup
-                        List<HwLunGroup> cylenoLunGroups = SingletonContainer.Instance().getSingleton<LunGroupService>(_logger).assoiateQueryLungroup(_client, _hostName, _port, "245", mpView.ID);
+                        List<HwLunGroup> cylenoLunGroups = SingletonContainer.Instance().getSingleton<LunGroupService>(_logger).assoiateQueryLungroup(_client, _hostName, _port, HwConstants.REST_TYPE_MAPPING_VIEW, mpView.ID);
                         if (0 != cylenoLunGroups.Count)
                         {
                             lunGroupTuple = new Tuple<HwHostGroup, HwLunGroup, HwMappingView>(hosts[0], cylenoLunGroups[0], mpView);
@@ -1169,11 +1170,11 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
         public bool deleteLunGroup(CGalvorioRESTClient _client, string _hostName, int _port, HwLunGroup lungroup)
         {
             bool result = true;
-            List<HwLun> lunList = SingletonContainer.Instance().getSingleton<LunService>(_logger).associateQueryLun(_client, _hostName, _port, "256", lungroup.ID);
-            List<HwLunSnapshot> lunCopyList = SingletonContainer.Instance().getSingleton<SnapshotService>(_logger).associateQueryLunSnapshot(_client, _hostName, _port, "256", lungroup.ID, null);
+            List<HwLun> lunList = SingletonContainer.Instance().getSingleton<LunService>(_logger).associateQueryLun(_client, _hostName, _port, HwConstants.REST_TYPE_LUN_GROUP, lungroup.ID);
+            List<HwLunSnapshot> lunCopyList = SingletonContainer.Instance().getSingleton<SnapshotService>(_logger).associateQueryLunSnapshot(_client, _hostName, _port, HwConstants.REST_TYPE_LUN_GROUP, lungroup.ID, null);
             foreach (HwLun lun in lunList)
             {
-                bool removeFlag = removeLunGroupAssociate(_client, _hostName, _port, lungroup, "11", lun.Id);
+                bool removeFlag = removeLunGroupAssociate(_client, _hostName, _port, lungroup, HwConstants.REST_TYPE_LUN, lun.Id);
                 if (!removeFlag)
                 {
                     result = false;
@@ -1182,7 +1183,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
 
             foreach (HwLunSnapshot lunCopy in lunCopyList)
             {
-                bool removeFlag = removeLunGroupAssociate(_client, _hostName, _port, lungroup, "27", lunCopy.Id);
+                bool removeFlag = removeLunGroupAssociate(_client, _hostName, _port, lungroup, HwConstants.REST_TYPE_SNAPSHOT, lunCopy.Id);
                 if (!removeFlag)
                 {
                     result = false;

@@ -3,6 +3,7 @@ using Newtonsoft.Json.Linq;
 using Cyleno.Backup.PublicStoragePlugin.Galvorio.Factory;
 using Cyleno.Backup.PublicStoragePlugin.Galvorio.Internal;
 using Cyleno.Backup.PublicStoragePlugin.Galvorio.Model;
+using Cyleno.Backup.PublicStoragePlugin.Galvorio.Utils;
 using Cyleno.Backup.PublicStoragePlugin.Interaction;
 using System;
 using System.Collections.Generic;
@@ -50,7 +51,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             {
                 // Type 21 is the host association; page i asks for range [i*100-(i+1)*100], so
                 // page 0 is [0-100] and page 1 is [100-200].
-                String url = String.Format("https://{0}:{1}/deviceManager/rest/{2}/lun/associate?ASSOCIATEOBJTYPE=21&ASSOCIATEOBJID={3}&range=[{4}-{5}]", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], hostId, i * 100, (i + 1) * 100);
+                String url = String.Format("https://{0}:{1}/deviceManager/rest/{2}/lun/associate?ASSOCIATEOBJTYPE=21&ASSOCIATEOBJID={3}&range=[{4}-{5}]", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], hostId, i * HwConstants.PAGE_STEP, (i + 1) * HwConstants.PAGE_STEP);
                 String vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
                 // An empty or "0" vstoreId means no virtual store scope, so the parameter is left
                 // off; any other value narrows the query to that store.
@@ -70,7 +71,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                     _logger.Message(EStoragePluginLogLevels.SPLL_CloudPlugin, "Galvorio_log: Current query result size of lun list : " + resultSize);
                     // More than 100 items is treated as unexpected and stops paging; the items on
                     // that page are dropped.
-                    if (resultSize > 0 && resultSize <= 100)
+                    if (resultSize > 0 && resultSize <= HwConstants.PAGE_STEP)
                     {
                         //声明LUN
                         for (int j = 0; j < resultSize; j++)
@@ -85,7 +86,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                         // A short page means the last one was reached; a full page of 100 asks for
                         // the next range, so a total that is an exact multiple of 100 costs one
                         // more request that comes back empty.
-                        if (resultSize != 100)
+                        if (resultSize != HwConstants.PAGE_STEP)
                         {
                             break;
                         }
@@ -162,7 +163,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             // listing to one volume subtype.
             for (int i = 0; true; i++)
             {
-                string url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/lun?range=[{3}-{4}]&filter=SUBTYPE::0", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], i * 100, (i + 1) * 100);
+                string url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/lun?range=[{3}-{4}]&filter=SUBTYPE::0", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], i * HwConstants.PAGE_STEP, (i + 1) * HwConstants.PAGE_STEP);
                 string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
                 if (!("".Equals(vstoreId) || "0".Equals(vstoreId)))
                 {
@@ -177,7 +178,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                     var lunResultArray = result["data"].ToArray();
                     int resultSize = lunResultArray.Length;
                     _logger.Message(EStoragePluginLogLevels.SPLL_CloudPlugin, "Galvorio_log: Current query result size of lun list : " + resultSize);
-                    if (resultSize > 0 && resultSize <= 100)
+                    if (resultSize > 0 && resultSize <= HwConstants.PAGE_STEP)
                     {
                         //声明LUN
                         for (int j = 0; j < resultSize; j++)
@@ -187,7 +188,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                             HwLun lun = new HwLun(result["data"][j]["NAME"].ToString(), result["data"][j]["ID"].ToString(), UInt64.Parse(result["data"][j]["CAPACITY"].ToString()) * 512ul, "", result["data"][j]["ALLOCTYPE"].ToString(), result["data"][j]["HEALTHSTATUS"].ToString(), result["data"][j]["RUNNINGSTATUS"].ToString(), result["data"][j]["PARENTID"].ToString(), "lun_" + result["data"][j]["ID"].ToString(), result["data"][j]["WWN"].ToString());
                             lunList.Add(lun);
                         }
-                        if (resultSize != 100)
+                        if (resultSize != HwConstants.PAGE_STEP)
                         {
                             break;
                         }
@@ -220,7 +221,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             List<HwLun> lunList = new List<HwLun>();
             for (int i = 0; true; i++)
             {
-                string url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/lun/associate?range=[{3}-{4}]&ASSOCIATEOBJTYPE={5}&ASSOCIATEOBJID={6}", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], i * 100, (i + 1) * 100, associateType, associateId);
+                string url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/lun/associate?range=[{3}-{4}]&ASSOCIATEOBJTYPE={5}&ASSOCIATEOBJID={6}", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], i * HwConstants.PAGE_STEP, (i + 1) * HwConstants.PAGE_STEP, associateType, associateId);
                 string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
                 if (!("".Equals(vstoreId) || "0".Equals(vstoreId)))
                 {
@@ -235,7 +236,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                     var lunResultArray = result["data"].ToArray();
                     int resultSize = lunResultArray.Length;
                     _logger.Message(EStoragePluginLogLevels.SPLL_CloudPlugin, "Galvorio_log: Current query result size of lun list : " + resultSize);
-                    if (resultSize > 0 && resultSize <= 100)
+                    if (resultSize > 0 && resultSize <= HwConstants.PAGE_STEP)
                     {
                         //声明LUN
                         for (int j = 0; j < resultSize; j++)
@@ -246,7 +247,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                             lun.Size = UInt64.Parse(result["data"][j]["CAPACITY"].ToString()) * 512ul;
                             lunList.Add(lun);
                         }
-                        if (resultSize != 100)
+                        if (resultSize != HwConstants.PAGE_STEP)
                         {
                             break;
                         }

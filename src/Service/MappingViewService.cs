@@ -8,6 +8,7 @@ using Cyleno.Backup.PublicStoragePlugin.Interaction;
 using Cyleno.Backup.PublicStoragePlugin.Galvorio.Factory;
 using Cyleno.Backup.PublicStoragePlugin.Galvorio.Internal;
 using Cyleno.Backup.PublicStoragePlugin.Galvorio.Model;
+using Cyleno.Backup.PublicStoragePlugin.Galvorio.Utils;
 
 namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
 {
@@ -45,7 +46,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             // short page; each item carries only name and ID.
             for (int i = 0; true; i++)
             {
-                string url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/mappingview?range=[{3}-{4}]", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], i * 100, (i + 1) * 100);
+                string url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/mappingview?range=[{3}-{4}]", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], i * HwConstants.PAGE_STEP, (i + 1) * HwConstants.PAGE_STEP);
                 string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
                 if (!("".Equals(vstoreId) || "0".Equals(vstoreId)))
                 {
@@ -60,7 +61,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                     var mappingViewResultArray = result["data"].ToArray();
                     int resultSize = mappingViewResultArray.Length;
                     _logger.Message(EStoragePluginLogLevels.SPLL_CloudPlugin, "Galvorio_log: Current query result size of mapping view list : " + resultSize);
-                    if (resultSize > 0 && resultSize <= 100)
+                    if (resultSize > 0 && resultSize <= HwConstants.PAGE_STEP)
                     {
                         //声明Map View
                         for (int j = 0; j < resultSize; j++)
@@ -68,7 +69,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                             HwMappingView mappingView = new HwMappingView(result["data"][j]["NAME"].ToString(), result["data"][j]["ID"].ToString());
                             mappingViewList.Add(mappingView);
                         }
-                        if (resultSize != 100)
+                        if (resultSize != HwConstants.PAGE_STEP)
                         {
                             break;
                         }
@@ -101,7 +102,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             List<HwMappingView> mappingViewList = new List<HwMappingView>();
             for (int i = 0; true; i++)
             {
-                String url = String.Format("https://{0}:{1}/deviceManager/rest/{2}/mappingview/associate?range=[{3}-{4}]&ASSOCIATEOBJTYPE={5}&ASSOCIATEOBJID={6}", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], i * 100, (i + 1) * 100, assoiateType, assoiateId);
+                String url = String.Format("https://{0}:{1}/deviceManager/rest/{2}/mappingview/associate?range=[{3}-{4}]&ASSOCIATEOBJTYPE={5}&ASSOCIATEOBJID={6}", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], i * HwConstants.PAGE_STEP, (i + 1) * HwConstants.PAGE_STEP, assoiateType, assoiateId);
                 String vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
                 if (!("".Equals(vstoreId) || "0".Equals(vstoreId)))
                 {
@@ -115,7 +116,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                     var mappingViewResultArray = result["data"].ToArray();
                     int resultSize = mappingViewResultArray.Length;
                     _logger.Message(EStoragePluginLogLevels.SPLL_CloudPlugin, "Galvorio_log: Current query result size of mapping view list : " + resultSize);
-                    if (resultSize > 0 && resultSize <= 100)
+                    if (resultSize > 0 && resultSize <= HwConstants.PAGE_STEP)
                     {
                         //声明Map View
                         for (int j = 0; j < resultSize; j++)
@@ -123,7 +124,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                             HwMappingView mappingView = new HwMappingView(result["data"][j]["NAME"].ToString(), result["data"][j]["ID"].ToString());
                             mappingViewList.Add(mappingView);
                         }
-                        if (resultSize != 100)
+                        if (resultSize != HwConstants.PAGE_STEP)
                         {
                             break;
                         }
@@ -250,16 +251,16 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             Boolean isSuccess = false;
 
             //首先删除Mapping view下的host group
-            List<HwHostGroup> hostGroupList = SingletonContainer.Instance().getSingleton<HostService>(_logger).associateQueryHostGroup(_client, _hostName, _port, "245", mappingViewId);
+            List<HwHostGroup> hostGroupList = SingletonContainer.Instance().getSingleton<HostService>(_logger).associateQueryHostGroup(_client, _hostName, _port, HwConstants.REST_TYPE_MAPPING_VIEW, mappingViewId);
             foreach (HwHostGroup hostGroupItem in hostGroupList)
             {
-                removeMappingViewAssociate(_client, _hostName, _port, mappingViewId, "14", hostGroupItem.ID); 
+                removeMappingViewAssociate(_client, _hostName, _port, mappingViewId, HwConstants.REST_TYPE_HOST_GROUP, hostGroupItem.ID); 
             }
 
-            List<HwLunGroup> lunGroupList = SingletonContainer.Instance().getSingleton<LunGroupService>(_logger).assoiateQueryLungroup(_client, _hostName, _port, "245", mappingViewId);
+            List<HwLunGroup> lunGroupList = SingletonContainer.Instance().getSingleton<LunGroupService>(_logger).assoiateQueryLungroup(_client, _hostName, _port, HwConstants.REST_TYPE_MAPPING_VIEW, mappingViewId);
             foreach (HwLunGroup lunGroupItem in lunGroupList)
             {
-                removeMappingViewAssociate(_client, _hostName, _port, mappingViewId, "256", lunGroupItem.ID);
+                removeMappingViewAssociate(_client, _hostName, _port, mappingViewId, HwConstants.REST_TYPE_LUN_GROUP, lunGroupItem.ID);
             }
 
             //发送删除请求

@@ -9,6 +9,7 @@ using Cyleno.Backup.PublicStoragePlugin.Interaction;
 using Cyleno.Backup.PublicStoragePlugin.Galvorio.Internal;
 using Cyleno.Backup.PublicStoragePlugin.Galvorio.Factory;
 using Cyleno.Backup.PublicStoragePlugin.Galvorio.Model;
+using Cyleno.Backup.PublicStoragePlugin.Galvorio.Utils;
 using System.Text.RegularExpressions;
 
 namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
@@ -576,7 +577,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 // Pages are requested 100 at a time. The first page is [0-100] and the second is
                 // [100-200]; the loop moves on only while a full page of 100 comes back.
                 var uri = string.Format("https://{0}:{1}/deviceManager/rest/{2}/filesystem?range=[{3}-{4}]",
-                                       _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], i * 100, (i + 1) * 100);
+                                       _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], i * HwConstants.PAGE_STEP, (i + 1) * HwConstants.PAGE_STEP);
                 string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
                 if (!"".Equals(vstoreId) && !"0".Equals(vstoreId))
                 {
@@ -595,7 +596,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                     _logger.Message(EStoragePluginLogLevels.SPL_LOG_TRACE, $"Galvorio_log: Current query result size of nfs share list : {dataSize.ToString()}");
 
                     // A page larger than 100 is not read and also ends the loop.
-                    if (dataSize > 0 && dataSize <= 100)
+                    if (dataSize > 0 && dataSize <= HwConstants.PAGE_STEP)
                     {
                         for (int j = 0; j < dataSize; j++)
                         {
@@ -611,7 +612,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                         // A short page is taken as the last one. A page of exactly 100 causes one
                         // more request, which may come back empty and end the loop in the else
                         // branch.
-                        if (dataSize < 100)
+                        if (dataSize < HwConstants.PAGE_STEP)
                         {
                             break;
                         }

@@ -5,6 +5,7 @@ using Cyleno.Backup.PublicStoragePlugin.Galvorio.Internal;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Cyleno.Backup.PublicStoragePlugin.Galvorio.Model;
+using Cyleno.Backup.PublicStoragePlugin.Galvorio.Utils;
 using Cyleno.Backup.PublicStoragePlugin.Interaction;
 
 namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
@@ -30,7 +31,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 // Pages of 100 are requested as [0-100], [100-200] and so on; the loop stops on
                 // the first page with fewer than 100 rows, an empty page, a missing "data" field
                 // or an error code.
-                string url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/nfshare?range=[{3}-{4}]", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], currentStartIndex * 100, (currentStartIndex + 1) * 100);
+                string url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/nfshare?range=[{3}-{4}]", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], currentStartIndex * HwConstants.PAGE_STEP, (currentStartIndex + 1) * HwConstants.PAGE_STEP);
                 //get vstoreId of the user
                 string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
                 // A vstoreId of "" or "0" adds no filter, so the query runs without vstore
@@ -53,7 +54,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                     // A page holding exactly 100 rows asks for another page, so a total that is an
                     // exact multiple of 100 costs one more request, which then returns no rows and
                     // ends the loop.
-                    if (resultCount > 0 && resultCount <= 100)
+                    if (resultCount > 0 && resultCount <= HwConstants.PAGE_STEP)
                     {
                         for (int i = 0; i < resultCount; i++)
                         {
@@ -65,7 +66,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                             result.Add(hwNfsShare);
                         }
                         // Any count other than 100 means this was the last page.
-                        if (resultCount != 100)
+                        if (resultCount != HwConstants.PAGE_STEP)
                         {
                             break;
                         }
@@ -100,7 +101,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 // The FSID filter takes the bare id, so a leading "nfs_" is stripped; the shares
                 // built below carry the id with "nfs_" always present, whichever form was passed
                 // in.
-                string url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/nfshare?filter=FSID::{3}&range=[{4}-{5}]", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"],nfsFsId.StartsWith("nfs_")? nfsFsId.Substring(4): nfsFsId, currentStartIndex * 100, (currentStartIndex + 1) * 100);
+                string url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/nfshare?filter=FSID::{3}&range=[{4}-{5}]", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"],nfsFsId.StartsWith("nfs_")? nfsFsId.Substring(4): nfsFsId, currentStartIndex * HwConstants.PAGE_STEP, (currentStartIndex + 1) * HwConstants.PAGE_STEP);
                 //get vstoreId of the user
                 string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
                 if (!"".Equals(vstoreId) && !"0".Equals(vstoreId))
@@ -115,7 +116,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 {
                     int resultCount = obj["data"].ToArray().Length;
                     _logger.Message(EStoragePluginLogLevels.Detailed, "Galvorio_log: Current query result size of NFS share list : " + resultCount);
-                    if (resultCount > 0 && resultCount <= 100)
+                    if (resultCount > 0 && resultCount <= HwConstants.PAGE_STEP)
                     {
                         for (int i = 0; i < resultCount; i++)
                         {
@@ -127,7 +128,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                                 nfsFsId.StartsWith("nfs_")? nfsFsId : "nfs_" + nfsFsId);
                             result.Add(hwNfsShare);
                         }
-                        if (resultCount != 100)
+                        if (resultCount != HwConstants.PAGE_STEP)
                         {
                             break;
                         }
@@ -157,7 +158,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             int currentStartIndex = 0;
             while (true)
             {
-                string url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/nfshare?filter=SHAREPATH::{3}&range=[{4}-{5}]", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], sharePath, currentStartIndex * 100, (currentStartIndex + 1) * 100);
+                string url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/nfshare?filter=SHAREPATH::{3}&range=[{4}-{5}]", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], sharePath, currentStartIndex * HwConstants.PAGE_STEP, (currentStartIndex + 1) * HwConstants.PAGE_STEP);
                 //get vstoreId of the user
                 string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
                 if (!"".Equals(vstoreId) && !"0".Equals(vstoreId))
@@ -172,7 +173,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 {
                     int resultCount = obj["data"].ToArray().Length;
                     _logger.Message(EStoragePluginLogLevels.Detailed, "Galvorio_log: Current query result size of NFS share list : " + resultCount);
-                    if (resultCount > 0 && resultCount <= 100)
+                    if (resultCount > 0 && resultCount <= HwConstants.PAGE_STEP)
                     {
                         for (int i = 0; i < resultCount; i++)
                         {
@@ -185,7 +186,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                             HwNFSShare hwNfsShare = new HwNFSShare(name,id,path, hwNfsExport, fsid);
                             result.Add(hwNfsShare);
                         }
-                        if (resultCount != 100)
+                        if (resultCount != HwConstants.PAGE_STEP)
                         {
                             break;
                         }
@@ -260,7 +261,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             List<string> iPAddresses = new List<string>();
             int currentStartIndex = 0;
             // Only the first 100 logical interfaces are read; this query is not paged.
-            string url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/lif?range=[{3}-{4}]", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], currentStartIndex * 100, 100);
+            string url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/lif?range=[{3}-{4}]", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], currentStartIndex * HwConstants.PAGE_STEP, HwConstants.PAGE_STEP);
             //get vstoreId of the user
             string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
             if (!"".Equals(vstoreId) && !"0".Equals(vstoreId))
@@ -387,7 +388,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             {
                 // Paged the same way as the share lists, filtered by the parent share id.
                 string url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/nfs_share_auth_client?filter=PARENTID::{3}&range=[{4}-{5}]"
-                    , _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"],shareId, currentStartIndex * 100, (currentStartIndex + 1) * 100);
+                    , _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"],shareId, currentStartIndex * HwConstants.PAGE_STEP, (currentStartIndex + 1) * HwConstants.PAGE_STEP);
                 //get vstoreId of the user
                 string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
                 if (!"".Equals(vstoreId) && !"0".Equals(vstoreId))
@@ -402,14 +403,14 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 {
                     int resultCount = obj["data"].ToArray().Length;
                     _logger.Message(EStoragePluginLogLevels.Detailed, "Galvorio_log: Current query result size of NFS share auth client list : " + resultCount);
-                    if (resultCount > 0 && resultCount <= 100)
+                    if (resultCount > 0 && resultCount <= HwConstants.PAGE_STEP)
                     {
                         for (int i = 0; i < resultCount; i++)
                         {
                             HwAuthClient client = new HwAuthClient(obj["data"][i]["ID"].ToString(), obj["data"][i]["NAME"].ToString(), obj["data"][i]["PARENTID"].ToString());
                             result.Add(client);
                         }
-                        if (resultCount != 100)
+                        if (resultCount != HwConstants.PAGE_STEP)
                         {
                             break;
                         }

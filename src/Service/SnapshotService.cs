@@ -53,13 +53,13 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                     url = String.Format("https://{0}:{1}/deviceManager/rest/{2}/SNAPSHOT?" +
                     "filter=PARENTID::{3}&range=[{4}-{5}]", _hostName, _port, 
                         _client.tokenSnForDevices[_hostName]["deviceId"],
-                        volumeId, range * 100, (range + 1) * 100);
+                        volumeId, range * HwConstants.PAGE_STEP, (range + 1) * HwConstants.PAGE_STEP);
                 }
                 else
                 {
                     url = String.Format("https://{0}:{1}/deviceManager/rest/{2}/SNAPSHOT?range=[{3}-{4}]", _hostName, _port,
                         _client.tokenSnForDevices[_hostName]["deviceId"],
-                        range * 100, (range + 1) * 100);
+                        range * HwConstants.PAGE_STEP, (range + 1) * HwConstants.PAGE_STEP);
                 }
                 // The vstoreId parameter is appended with '&' because the URL already carries a
                 // query string.
@@ -82,7 +82,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                     var resultSize = jsObj["data"].ToArray().Length;
                     _logger.Message(Interaction.EStoragePluginLogLevels.Info, "Galvorio_log: Current query result size of lun snapshot list : " + resultSize);
                     //no data in result,for example 0 and 100
-                    if (resultSize > 0 && resultSize <= 100)
+                    if (resultSize > 0 && resultSize <= HwConstants.PAGE_STEP)
                     {
                         // The time zone is fetched again for every non-empty page. A zone lookup
                         // error throws and abandons the snapshots already collected.
@@ -102,7 +102,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                             snapshotsList.Add(snapshot);
                         }
                         //as most result size is 100 on one query,so if result size is 100,then we need to continue to query remaining snapshots
-                        if (resultSize == 100)
+                        if (resultSize == HwConstants.PAGE_STEP)
                         {
                             // A page of exactly 100 rows triggers one more request. When the total
                             // is an exact multiple of 100, that last request returns empty and
@@ -156,7 +156,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 // Pages are sorted newest first by TIMESTAMP.
                 var url = String.Format("https://{0}:{1}/deviceManager/rest/{2}/FSSNAPSHOT?" +
                     "PARENTID={3}&sortby=TIMESTAMP,d&" +
-                    "range=[{4}-{5}]", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], volumeId, range * 100, (range + 1) * 100);
+                    "range=[{4}-{5}]", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], volumeId, range * HwConstants.PAGE_STEP, (range + 1) * HwConstants.PAGE_STEP);
                 string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
                 //if not default value or 0, that means storage is virtualized
                 if (!"".Equals(vstoreId) && !"0".Equals(vstoreId))
@@ -172,7 +172,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                     var resultSize = jsObj["data"].ToArray().Length;
                     _logger.Message(Interaction.EStoragePluginLogLevels.Info, "Galvorio_log: Current query result size of NFS file system list : " + resultSize);
                     //no data in result,for example 0 and 100
-                    if (resultSize > 0 && resultSize <= 100)
+                    if (resultSize > 0 && resultSize <= HwConstants.PAGE_STEP)
                     {
                         HwTimeZone deviceTimeZone = getTimeZone(_client, _hostName, _port);
                         for (int i = 0; i < resultSize; i++)
@@ -186,7 +186,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                             snapshotsList.Add(snapshot);
                         }
                         //as most result size is 100 on one query,so if result size is 100,then we need to continue to query remaining snapshots
-                        if (resultSize == 100)
+                        if (resultSize == HwConstants.PAGE_STEP)
                         {
                             range++;
                             continue;
@@ -464,7 +464,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 {
                     // "27" is passed as the associated object type for a snapshot in the LUN group
                     // association call.
-                    bool unmapSnapFromLunG = SingletonContainer.Instance().getSingleton<LunGroupService>(_logger).removeLunGroupAssociate(_client, _hostName, _port, lg, "27", snapshotId);
+                    bool unmapSnapFromLunG = SingletonContainer.Instance().getSingleton<LunGroupService>(_logger).removeLunGroupAssociate(_client, _hostName, _port, lg, HwConstants.REST_TYPE_SNAPSHOT, snapshotId);
                     if (!unmapSnapFromLunG)
                     {
                         _logger.Error("Galvorio_log: unmap the snapshot " + snapshotId + " from lungroup " + lg.ID + " failed");
@@ -713,7 +713,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                     url = String.Format("https://{0}:{1}/deviceManager/rest/{2}/snapshot/associate?" +
                         "range=[{3}-{4}]&ASSOCIATEOBJTYPE={5}&ASSOCIATEOBJID={6}", _hostName, _port,
                             _client.tokenSnForDevices[_hostName]["deviceId"],
-                            range * 100, (range + 1) * 100,
+                            range * HwConstants.PAGE_STEP, (range + 1) * HwConstants.PAGE_STEP,
                             associateType, associateId);
                 }
                 else
@@ -721,7 +721,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                     url = String.Format("https://{0}:{1}/deviceManager/rest/{2}/snapshot/associate?" +
                         "range=[{3}-{4}]&ASSOCIATEOBJTYPE={5}&ASSOCIATEOBJID={6}"+
                         "&filter={7}", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"],
-                        range * 100, (range + 1) * 100,
+                        range * HwConstants.PAGE_STEP, (range + 1) * HwConstants.PAGE_STEP,
                         associateType, associateId,filterStr);
                 }
                 string vstoreId = _client.tokenSnForDevices[_hostName]["vstoreId"];
@@ -740,7 +740,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                     var resultSize = jsObj["data"].ToArray().Length;
                     _logger.Message(Interaction.EStoragePluginLogLevels.Info, "Galvorio_log: Current query result size of lun snapshot list : " + resultSize);
                     //no data in result,for example 0 and 100
-                    if (resultSize > 0 && resultSize <= 100)
+                    if (resultSize > 0 && resultSize <= HwConstants.PAGE_STEP)
                     {
                         for (int i = 0; i < resultSize; i++)
                         {
@@ -760,7 +760,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                             snapshotsList.Add(snapshot);
                         }
                         //as most result size is 100 on one query,so if result size is 100,then we need to continue to query remaining snapshots
-                        if (resultSize == 100)
+                        if (resultSize == HwConstants.PAGE_STEP)
                         {
                             range++;
                             continue;

@@ -8,6 +8,7 @@ using Cyleno.Backup.PublicStoragePlugin.Galvorio.Model;
 using Cyleno.Backup.PublicStoragePlugin.Interaction;
 using Cyleno.Backup.PublicStoragePlugin.Galvorio.Factory;
 using Cyleno.Backup.PublicStoragePlugin.Galvorio.Model.Enum;
+using Cyleno.Backup.PublicStoragePlugin.Galvorio.Utils;
 
 namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
 {
@@ -36,7 +37,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             {
                 // Page index 2 asks for range [200-300]. A page is treated as full only when it
                 // holds exactly 100 entries.
-                var url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/lun?range=[{3}-{4}]&filter=SUBTYPE::0", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], index * 100, (index + 1) * 100);
+                var url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/lun?range=[{3}-{4}]&filter=SUBTYPE::0", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], index * HwConstants.PAGE_STEP, (index + 1) * HwConstants.PAGE_STEP);
                 // The vstoreId filter is added only when the login recorded a non-empty virtual
                 // store, which limits the listing to that store.
                 if (!_client.tokenSnForDevices[_hostName]["vstoreId"].Equals(""))
@@ -51,7 +52,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                     var size = jsonObject["data"].ToArray().Length;
                     _logger.Message(EStoragePluginLogLevels.Debug, "Galvorio_log: Current query result size of lun list : " + size);
 
-                    if (size > 0 && size <= 100)
+                    if (size > 0 && size <= HwConstants.PAGE_STEP)
                     {
                         for (var i = 0; i < size; i++)
                         {
@@ -73,7 +74,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                             volumes.Add(lunVolume);
                         }
                         //如果返回值是100，那么则继续进行查询，区间为[(index * 100),(index + 1) * 100]
-                        if (size == 100)
+                        if (size == HwConstants.PAGE_STEP)
                         {
                             index++;
                             continue;
@@ -106,7 +107,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             var index = 0;
             while (true)
             {
-                var url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/filesystem?range=[{3}-{4}]", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], index * 100, (index + 1) * 100);
+                var url = string.Format("https://{0}:{1}/deviceManager/rest/{2}/filesystem?range=[{3}-{4}]", _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"], index * HwConstants.PAGE_STEP, (index + 1) * HwConstants.PAGE_STEP);
                 if (!_client.tokenSnForDevices[_hostName]["vstoreId"].Equals(""))
                 {
                     url = string.Format("{0}&vstoreId={1}", url, _client.tokenSnForDevices[_hostName]["vstoreId"]);
@@ -119,7 +120,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                     var size = jsonObject["data"].ToArray().Length;
                     _logger.Message(EStoragePluginLogLevels.Debug, "Galvorio_log: Current query result size of NFS file system list : " + size);
 
-                    if (size > 0 && size <= 100)
+                    if (size > 0 && size <= HwConstants.PAGE_STEP)
                     {
                         for (var i = 0; i < size; i++)
                         {
@@ -139,7 +140,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                             volumes.Add(nfsVolume);
                         }
                         //如果返回值是100，那么则继续进行查询，区间为[(index * 100),(index + 1) * 100]
-                        if (size == 100)
+                        if (size == HwConstants.PAGE_STEP)
                         {
                             index++;
                             continue;
