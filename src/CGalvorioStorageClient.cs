@@ -536,9 +536,9 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio
             HwLunSnapshot lunSnap = null;
             try
             {
-                // Snapshot names are capped at 31 characters. "HwCylenoBackup_" is 14 characters
-                // and the dash-free GUID is 32 hex digits, so the 46-character string is cut to
-                // the prefix plus the first 17 GUID digits. Without Substring the name would be
+                // Snapshot names are capped at 31 characters. "HwCylenoBackup_" is 15 characters
+                // and the dash-free GUID is 32 hex digits, so the 47-character string is cut to
+                // the prefix plus the first 16 GUID digits. Without Substring the name would be
                 // longer than the 31 that ValidateSnapshotName accepts.
                 String snapshotName = String.Format("HwCylenoBackup_{0}", Guid.NewGuid().ToString().Replace("-", "")).Trim().Substring(0, 31);
 
@@ -679,7 +679,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio
 
             HwNfsSnapshot hwNfsSnapshot = null;
             try {
-                // Unlike the LUN name this one is not cut, so the NFS snapshot name is 46
+                // Unlike the LUN name this one is not cut, so the NFS snapshot name is 47
                 // characters. The "HwCylenoBackup" prefix is what GetSnapshots hides from listings
                 // and what deleteTempNfsSnapshots uses to find leftovers.
                 String snapshotName = String.Format("HwCylenoBackup_{0}", Guid.NewGuid().ToString().Replace("-", "")).Trim();
@@ -814,7 +814,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio
             //create a copy based on the backed snapshot, and prepare for the volume copy
             try
             {
-                // "Cyleno_Bak_Restore_" is 18 characters, so only the first 13 GUID hex digits
+                // "Cyleno_Bak_Restore_" is 19 characters, so only the first 12 GUID hex digits
                 // survive the cut to 31. deleteTempNfsClone matches this prefix on file systems,
                 // so keep the two in step if the prefix changes.
                 String restoreSnapshotCopyName = String.Format("Cyleno_Bak_Restore_{0}", Guid.NewGuid().ToString().Replace("-", "")).Trim().Substring(0, 31);

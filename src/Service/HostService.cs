@@ -467,8 +467,8 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
         /// <param name="iScsiHost">The iSCSI host.</param>
         public void createIScsiHostByIqn(CGalvorioRESTClient _client, string _hostName, int _port, HwISCSIHost iScsiHost)
         {
-            // The prefix is 12 characters and the "N" GUID adds 32, giving 44. Cutting to 31 keeps
-            // the prefix plus 19 hex digits. That fits an assumed 31-character name limit and
+            // The prefix is 13 characters and the "N" GUID adds 32, giving 45. Cutting to 31 keeps
+            // the prefix plus 18 hex digits. That fits an assumed 31-character name limit and
             // still keeps names almost certainly unique.
             string hostName = string.Format("{0}{1}", "HwCylenoHost_", Guid.NewGuid().ToString("N").Trim()).Substring(0,31).Trim();
             StringBuilder parme = new StringBuilder("{\"NAME\":\"");
@@ -634,7 +634,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
         public HwHostGroup createHostGroup(CGalvorioRESTClient _client, string _hostName, int _port)
         {
             HwHostGroup hostGroup = null;
-            // Same naming rule as the host: a 17-character prefix plus 14 hex digits of the GUID,
+            // Same naming rule as the host: an 18-character prefix plus 13 hex digits of the GUID,
             // trimmed to 31 characters.
             string name = string.Format("{0}{1}", "HwCylenoHostGroup_", Guid.NewGuid().ToString("N").Trim()).Substring(0, 31).Trim();
             StringBuilder parme = new StringBuilder("{\"NAME\":\"");

@@ -1116,8 +1116,8 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
         public HwLunGroup createLunGroup(CGalvorioRESTClient _client, string _hostName, int _port)
         {
             HwLunGroup lungroup = null;
-            // The name may be at most 31 characters long. The 16-character prefix plus a
-            // 32-character GUID is cut to 31, which keeps 15 GUID characters. The prefix must stay
+            // The name may be at most 31 characters long. The 17-character prefix plus a
+            // 32-character GUID is cut to 31, which keeps 14 GUID characters. The prefix must stay
             // unchanged, because lookups elsewhere recognise plugin-made groups by it.
             string lunGroupName = string.Format("{0}{1}", "HwCylenoLunGroup_", Guid.NewGuid().ToString("N").Trim()).Substring(0, 31).Trim();//名字长度31
             System.Text.StringBuilder bodyBuilder = new System.Text.StringBuilder("{\"NAME\":\"");

@@ -156,8 +156,8 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
 
             //创建访问视图名称
             string mapViewId = "HwCylenoMapView_" + Guid.NewGuid().ToString("N").Trim();
-            // The prefix is 18 characters and the GUID in "N" format is 32, so keeping 31
-            // characters leaves 13 hex digits of randomness and keeps the name at 31 characters.
+            // The prefix is 16 characters and the GUID in "N" format is 32, so keeping 31
+            // characters leaves 15 hex digits of randomness and keeps the name at 31 characters.
             string mapViewName = mapViewId.Substring(0, 31).Trim();
 
             //创建访问视图数据
