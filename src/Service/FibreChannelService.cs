@@ -43,17 +43,17 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
         {
             List<HwLun> lunList = new List<HwLun>();
             //get all port by type
-            List<HwFcPort> hostList = GetFcPorts(_client, _hostName, _port);
-            CollectionUtil.FilterFcPortByType(hostList, _logger);
+            List<HwFcPort> portList = GetFcPorts(_client, _hostName, _port);
+            CollectionUtil.FilterFcPortByType(portList, _logger);
             // Builds a JSON fragment. For ports "1" and "2" it becomes {"ports":
             // {"fc":["1","2"]}}, with no comma after the last ID.
             StringBuilder portPostion = new StringBuilder();
             portPostion.Append("{\"ports\": {\"fc\":[");
-            foreach (HwFcPort port in hostList)
+            foreach (HwFcPort port in portList)
             {
                 // Compares by reference against the last element, so a port object listed twice
                 // would drop its comma early.
-                if (port == hostList[hostList.Count - 1])
+                if (port == portList[portList.Count - 1])
                 {
                     portPostion.Append("\"" + port.ID + "\"");
                 }
@@ -135,22 +135,22 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
         /// </summary>
         public List<HwFcPort> GetFcPorts(CGalvorioRESTClient _client, string _hostName, int _port)
         {
-            List<HwFcPort> hostList = new List<HwFcPort>();
-            string port = string.Format("https://{0}:{1}/deviceManager/rest/{2}/fc_port",
+            List<HwFcPort> portList = new List<HwFcPort>();
+            string portUrl = string.Format("https://{0}:{1}/deviceManager/rest/{2}/fc_port",
             _hostName, _port, _client.tokenSnForDevices[_hostName]["deviceId"]);
-            string portResult = _client.SendRequest(port, null, "GET");
+            string portResult = _client.SendRequest(portUrl, null, "GET");
             var portJsonResult = JsonConvert.DeserializeObject<JObject>(portResult);
             int portResultCode = Convert.ToInt32(portJsonResult["error"]["code"].ToString());
             if (portResultCode == 0 && portJsonResult["data"] != null)
             {
-                int hostCount = portJsonResult["data"].ToArray().Length;
-                for (int i = 0; i < hostCount; i++)
+                int portCount = portJsonResult["data"].ToArray().Length;
+                for (int i = 0; i < portCount; i++)
                 {
                     // INIORTGT is passed as-is. FilterFcPortByType later compares it to the port
                     // type.
-                    HwFcPort hostLun = new HwFcPort(portJsonResult["data"][i]["NAME"].ToString(), portJsonResult["data"][i]["ID"].ToString(),
+                    HwFcPort fcPort = new HwFcPort(portJsonResult["data"][i]["NAME"].ToString(), portJsonResult["data"][i]["ID"].ToString(),
                     portJsonResult["data"][i]["INIORTGT"].ToString(), portJsonResult["data"][i]["WWN"].ToString());
-                    hostList.Add(hostLun);
+                    portList.Add(fcPort);
                 }
             }
             else if (portResultCode != 0)
@@ -160,7 +160,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 + " error message : " + portJsonResult["error"]["description"]);
             }
 
-            return hostList;
+            return portList;
         }
 
         /// <summary>
@@ -183,12 +183,12 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 _logger.Message(EStoragePluginLogLevels.TraceLevel, "Galvorio_log: Current query result size of host links list : " + hostLinkcount.ToString());
                 for (int i = 0; i < hostLinkcount; i++)
                 {
-                    Dictionary<string, string> iQToLinkMap = new Dictionary<string, string>();
-                    iQToLinkMap.Add("INITIATORPORTWWN", hostLinkJsonResult["data"][i]["INITIATOR_PORT_WWN"].ToString());
-                    iQToLinkMap.Add("TARGETPORTWWN", hostLinkJsonResult["data"][i]["TARGET_PORT_WWN"].ToString());
-                    iQToLinkMap.Add("INITIATORNODEWWN", hostLinkJsonResult["data"][i]["INITIATOR_NODE_WWN"].ToString());
-                    iQToLinkMap.Add("TARGETNODEWWN", hostLinkJsonResult["data"][i]["TARGET_NODE_WWN"].ToString());
-                    ports.Add(iQToLinkMap);
+                    Dictionary<string, string> linkWwns = new Dictionary<string, string>();
+                    linkWwns.Add("INITIATORPORTWWN", hostLinkJsonResult["data"][i]["INITIATOR_PORT_WWN"].ToString());
+                    linkWwns.Add("TARGETPORTWWN", hostLinkJsonResult["data"][i]["TARGET_PORT_WWN"].ToString());
+                    linkWwns.Add("INITIATORNODEWWN", hostLinkJsonResult["data"][i]["INITIATOR_NODE_WWN"].ToString());
+                    linkWwns.Add("TARGETNODEWWN", hostLinkJsonResult["data"][i]["TARGET_NODE_WWN"].ToString());
+                    ports.Add(linkWwns);
                 }
             }
             else if (hostLinkResultCode != 0)
@@ -279,10 +279,10 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                         {
                             // PARENTID can be absent for initiators not linked to a host, so it
                             // falls back to "".
-                            HwFcInitiator hostLun = new HwFcInitiator(getFcJsonResult["data"][indexFc]["ID"].ToString(),
+                            HwFcInitiator initiator = new HwFcInitiator(getFcJsonResult["data"][indexFc]["ID"].ToString(),
                                 getFcJsonResult["data"][indexFc]["PARENTID"] == null ? "" : getFcJsonResult["data"][indexFc]["PARENTID"].ToString(),
                                 getFcJsonResult["data"][indexFc]["HEALTHSTATUS"].ToString(), getFcJsonResult["data"][indexFc]["RUNNINGSTATUS"].ToString());
-                            list.Add(hostLun);
+                            list.Add(initiator);
                         }
                         // Stops on a short page. A result count that is an exact multiple of 100
                         // costs one extra empty request.

@@ -90,12 +90,12 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                             // PARENTID may be absent for an initiator that belongs to no host, so
                             // it becomes an empty string. ID and the status fields are read
                             // without such a check.
-                            HwISCSIInitiator _HwISCSIInitiator = new HwISCSIInitiator((deserializedObject["data"][k]["ID"]).ToString()
+                            HwISCSIInitiator initiator = new HwISCSIInitiator((deserializedObject["data"][k]["ID"]).ToString()
                                             , deserializedObject["data"][k]["PARENTID"] == null ? "" : (deserializedObject["data"][k]["PARENTID"]).ToString()
                                             , (deserializedObject["data"][k]["HEALTHSTATUS"]).ToString()
                                             , (deserializedObject["data"][k]["RUNNINGSTATUS"]).ToString()
                                             );
-                            lHwISCSIInitiators.Add(_HwISCSIInitiator);
+                            lHwISCSIInitiators.Add(initiator);
                         }
                         // A full page of exactly 100 may mean more entries follow, so the next
                         // page is requested. A shorter page means the list is complete. If the
@@ -532,10 +532,10 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 int len = ((JArray)deserializedObject["data"]).ToArray().Length;
                 for (int k = 0; k < len; k++)
                 {
-                    HwTarget _HwTarget = new HwTarget((deserializedObject["data"][k]["ID"]).ToString()
+                    HwTarget target = new HwTarget((deserializedObject["data"][k]["ID"]).ToString()
                                                     , (deserializedObject["data"][k]["ETHPORTID"]).ToString()
                                                     );
-                    ltargets.Add(_HwTarget);
+                    ltargets.Add(target);
                 }
             }
             else if (resCode != 0)

@@ -929,7 +929,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
         private Tuple<HwLunGroup, HwMappingView> GetLunGroupByCreateIfCannotFound(CGalvorioRESTClient _client, string _hostName, int _port, string hostId)
         {
             Tuple<HwLunGroup, HwMappingView> lunGroupTuple = null;
-            List<HwHostGroup> hosts = new List<HwHostGroup>();
+            List<HwHostGroup> cylenoHostGroups = new List<HwHostGroup>();
             //Associated query
             List<HwHostGroup> hostGroups = SingletonContainer.Instance().getSingleton<HostService>(_logger).associateQueryHostGroup(_client, _hostName, _port, "21", hostId);
             // 获取前缀为HwCylenoHostGroup_的主机组
@@ -939,7 +939,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 // administrator set up are never changed here.
                 if (hGroup.Name.StartsWith("HwCylenoHostGroup_"))
                 {
-                    hosts.Add(hGroup);
+                    cylenoHostGroups.Add(hGroup);
                 }
             }
             // This check runs only after the host group query. An empty or null id must never
@@ -949,18 +949,18 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 throw new CStorageException("Create new host group failed. hostId cannot be null");
             }
             // 如果结果为空，则创建前缀为HwCylenoHostGroup_的主机组
-            if (hosts.Count < 1)
+            if (cylenoHostGroups.Count < 1)
             {
-                HwHostGroup host = SingletonContainer.Instance().getSingleton<HostService>(_logger).createHostGroup(_client, _hostName, _port);
-                if (null != host)
+                HwHostGroup hostGroup = SingletonContainer.Instance().getSingleton<HostService>(_logger).createHostGroup(_client, _hostName, _port);
+                if (null != hostGroup)
                 {
                     // 创建主机组成员，associate service2131081609
-                    bool isCreateMemberSuccess = SingletonContainer.Instance().getSingleton<HostService>(_logger).createHostGroupAssociate(_client, _hostName, _port, hostId, host.ID);
+                    bool isCreateMemberSuccess = SingletonContainer.Instance().getSingleton<HostService>(_logger).createHostGroupAssociate(_client, _hostName, _port, hostId, hostGroup.ID);
                     if (!isCreateMemberSuccess)
                     {
                         throw new CStorageException("Create host group associate failed.");
                     }
-                    hosts.Add(host);
+                    cylenoHostGroups.Add(hostGroup);
                 }
                 else
                 {
@@ -969,10 +969,10 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             }
             List<HwMappingView> mps = new List<HwMappingView>();
             // associateQueryMappingView2131081606		HostGroupID = host[0].ID，hostgroup关联到的mappingview，主机组关联映射视图
-            foreach (HwHostGroup hg in hosts)
+            foreach (HwHostGroup hg in cylenoHostGroups)
             {
-                List<HwMappingView> mappingView = SingletonContainer.Instance().getSingleton<MappingViewService>(_logger).assoiateQueryMappingView(_client, _hostName, _port, HwConstants.REST_TYPE_HOST_GROUP, hg.ID);
-                mps.AddRange(mappingView);
+                List<HwMappingView> mappingViews = SingletonContainer.Instance().getSingleton<MappingViewService>(_logger).assoiateQueryMappingView(_client, _hostName, _port, HwConstants.REST_TYPE_HOST_GROUP, hg.ID);
+                mps.AddRange(mappingViews);
             }
             // 如果结果为空，则按照创建lungroup createLunGroup，创建映射视图createMappingView
             if (mps.Count < 1)
@@ -982,7 +982,7 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                 if (null != lungroup && null != mappingView)
                 {
                     //增加映射视图<->主机组
-                    bool b1 = SingletonContainer.Instance().getSingleton<MappingViewService>(_logger).createMappingViewAssociate(_client, _hostName, _port, HwConstants.REST_TYPE_HOST_GROUP, hosts[0].ID, mappingView.ID);
+                    bool b1 = SingletonContainer.Instance().getSingleton<MappingViewService>(_logger).createMappingViewAssociate(_client, _hostName, _port, HwConstants.REST_TYPE_HOST_GROUP, cylenoHostGroups[0].ID, mappingView.ID);
                     //增加映射视图<->iscsilungroup
                     bool b2 = SingletonContainer.Instance().getSingleton<MappingViewService>(_logger).createMappingViewAssociate(_client, _hostName, _port, HwConstants.REST_TYPE_LUN_GROUP, lungroup.ID, mappingView.ID);
                     lunGroupTuple = new Tuple<HwLunGroup, HwMappingView>(lungroup, mappingView);
@@ -1034,17 +1034,17 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
         private Tuple<HwHostGroup, HwLunGroup, HwMappingView> GetCylenoHostGroupLunGroupMappingViewByHostID(CGalvorioRESTClient _client, string _hostName, int _port, string hostId)
         {
             Tuple<HwHostGroup, HwLunGroup, HwMappingView> lunGroupTuple = null;
-            List<HwHostGroup> hosts = new List<HwHostGroup>();
+            List<HwHostGroup> cylenoHostGroups = new List<HwHostGroup>();
             //check host 
             List<HwHostGroup> hostGroups = SingletonContainer.Instance().getSingleton<HostService>(_logger).associateQueryHostGroup(_client, _hostName, _port, "21", hostId);
             foreach (HwHostGroup hGroup in hostGroups)
             {
                 if (hGroup.Name.StartsWith("HwCylenoHostGroup_"))
                 {
-                    hosts.Add(hGroup);
+                    cylenoHostGroups.Add(hGroup);
                 }
             }
-            if (1 > hosts.Count)
+            if (1 > cylenoHostGroups.Count)
             {
                 return lunGroupTuple;
             }
@@ -1052,14 +1052,14 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
             {
                 // 查询映射视图信息
                 List<HwMappingView> mps = new List<HwMappingView>();
-                foreach (HwHostGroup hg in hosts)
+                foreach (HwHostGroup hg in cylenoHostGroups)
                 {
-                    List<HwMappingView> mappingView = SingletonContainer.Instance().getSingleton<MappingViewService>(_logger).assoiateQueryMappingView(_client, _hostName, _port, HwConstants.REST_TYPE_HOST_GROUP, hg.ID);
-                    mps.AddRange(mappingView);
+                    List<HwMappingView> mappingViews = SingletonContainer.Instance().getSingleton<MappingViewService>(_logger).assoiateQueryMappingView(_client, _hostName, _port, HwConstants.REST_TYPE_HOST_GROUP, hg.ID);
+                    mps.AddRange(mappingViews);
                 }
                 if (1 > mps.Count)
                 {
-                    lunGroupTuple = new Tuple<HwHostGroup, HwLunGroup, HwMappingView>(hosts[0], null, null);
+                    lunGroupTuple = new Tuple<HwHostGroup, HwLunGroup, HwMappingView>(cylenoHostGroups[0], null, null);
                     return lunGroupTuple;
                 }
                 else
@@ -1070,12 +1070,12 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
                         List<HwLunGroup> cylenoLunGroups = SingletonContainer.Instance().getSingleton<LunGroupService>(_logger).assoiateQueryLungroup(_client, _hostName, _port, HwConstants.REST_TYPE_MAPPING_VIEW, mpView.ID);
                         if (0 != cylenoLunGroups.Count)
                         {
-                            lunGroupTuple = new Tuple<HwHostGroup, HwLunGroup, HwMappingView>(hosts[0], cylenoLunGroups[0], mpView);
+                            lunGroupTuple = new Tuple<HwHostGroup, HwLunGroup, HwMappingView>(cylenoHostGroups[0], cylenoLunGroups[0], mpView);
                             return lunGroupTuple;
                         }
                         else
                         {
-                            lunGroupTuple = new Tuple<HwHostGroup, HwLunGroup, HwMappingView>(hosts[0], null, mps[0]);
+                            lunGroupTuple = new Tuple<HwHostGroup, HwLunGroup, HwMappingView>(cylenoHostGroups[0], null, mps[0]);
                         }
                     }
                     return lunGroupTuple;
