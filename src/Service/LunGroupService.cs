@@ -1088,10 +1088,8 @@ namespace Cyleno.Backup.PublicStoragePlugin.Galvorio.Service
         /// </summary>
         public Tuple<IFibreChannelAdapter, HwLunGroup, HwMappingView> GetLunGroupByFcWWPN(CGalvorioRESTClient _client, string _hostName, int _port, Tuple<string, IFibreChannelAdapter> hostIdTuple)
         {
-            Tuple<IFibreChannelAdapter, HwLunGroup, HwMappingView> lunGroupTuple = null;
             Tuple<HwLunGroup, HwMappingView> lunGroupMapTuple = GetLunGroupByCreateIfCannotFound(_client, _hostName, _port, hostIdTuple.Item1);
-            lunGroupTuple = new Tuple<IFibreChannelAdapter, HwLunGroup, HwMappingView>(hostIdTuple.Item2, lunGroupMapTuple.Item1, lunGroupMapTuple.Item2);
-            return lunGroupTuple;
+            return new Tuple<IFibreChannelAdapter, HwLunGroup, HwMappingView>(hostIdTuple.Item2, lunGroupMapTuple.Item1, lunGroupMapTuple.Item2);
         }
 
         /// <summary>
